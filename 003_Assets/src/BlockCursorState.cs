@@ -1,0 +1,8 @@
+/// <summary>
+/// Block cursor states; default(BlockCursorState) is Single, value zero.
+/// </summary>
+public enum BlockCursorState
+{
+    Single,
+    Quad,
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public class ExpSlider : Slider
+{
+	public ExpSlider()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FrogsAnimationUI : MonoBehaviour
+{
+	void Start()
+	{
+
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class IndexToggle : Toggle {
+    public int index
+    {
+        get
+        {
+            return this.transform.GetSiblingIndex();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using Language;
+
+public class LocalizationHelper
+{
+}

@@ -1,0 +1,7 @@
+using CAcidServerCommon;
+
+using UnityEngine;
+
+public class NetActionConfig
+{
+}

@@ -1,0 +1,19 @@
+public class SelfLifeProp : PickablePropBase
+{
+    public override void Run()
+    {
+        base.Run();
+
+        if (GameConfig.gameMode==GameMode.MultiPlaying&&MapPackInfo.CurrentMapPackInfo.packType==MapPackType.Elite)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
+    public override void OnPick(PlayerAction player)
+    {
+        base.OnPick(player);
+
+        player.CallTargetSetLifeSync(player.connectionToClient, player.leftLifes+1);
+    }
+}
