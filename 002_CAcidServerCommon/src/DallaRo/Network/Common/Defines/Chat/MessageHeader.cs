@@ -1,0 +1,12 @@
+namespace DallaRo.Network.Common.Defines.Chat
+{
+    /// <summary>
+    /// 聊天消息头
+    /// </summary>
+    public enum MessageHeader
+    {
+        USER,
+        ADMINISTRATOR,
+        UPDATE_PUBLICIP
+    }
+}
