@@ -628,7 +628,7 @@ public class BossRobot : ComponentBase
 
     private void OnBCUDestroyed(Boss_BCU.BCU_TYPE type)
     {
-        if (type == Boss_BCU.BCU_TYPE.DAMAGE_BOLCK)
+        if (type == Boss_BCU.BCU_TYPE.Center)
         {
             StartCoroutine(OnBossDead());
         }

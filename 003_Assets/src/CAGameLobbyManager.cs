@@ -130,7 +130,7 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
         {
             return false;
         }
-        if (NatTypeTester.natType == NatType.Symmetric || NatTypeTester.natType == NatType.NotObtain || NatTypeTester.natType == NatType.Unknown)
+        if (NatTypeTester.natType == NatType.Symmetric || NatTypeTester.natType == NatType.NotObtain || NatTypeTester.natType == NatType.UdpBlocked)
         {
             //Host在$#&%之后都要使用中继服务器
             return true;

@@ -373,19 +373,19 @@ public class CALobbyPlayer : AdvanceNetworkLobbyPlayer
     [Command]
     public void CmdUpdateScoreModel()
     {
-        GameManager.instance.CallRpcOnUpdatePlayersGameData();
+        GameManager.instance.RpcOnUpdatePlayersGameData();
     }
 
     [Command]
     public void CmdRestartGame(bool reset)
     {
-        GameManager.instance.CallRpcRestartGame(reset);
+        GameManager.instance.RpcRestartGame(reset);
     }
 
     [Command]
     public void CmdAddRewardToAllPlayers(RewardType rewardType)
     {
-        GameManager.instance.CallRpcAddRewardToAllPlayers(rewardType);
+        GameManager.instance.RpcAddRewardToAllPlayers(rewardType);
     }
 
     [Command]
@@ -398,6 +398,6 @@ public class CALobbyPlayer : AdvanceNetworkLobbyPlayer
     [Command]
     public void CmdShowRewardHint(NetworkInstanceId targetNetId, RewardType rewardType)
     {
-        GameManager.instance.CallRpcShowRewardHint(targetNetId, rewardType);
+        GameManager.instance.RpcShowRewardHint(targetNetId, rewardType);
     }
 }

@@ -129,7 +129,7 @@ public class CharacterSelector : FullScreenDialogBase
             }
             else
             {
-                CALobbyPlayer.self.CallCmdSpawnPlayer(index);
+                CALobbyPlayer.self.CmdSpawnPlayer(index);
             }
         }
     }

@@ -1,4 +1,3 @@
-using CircularGridSlider;
 using LitJson;
 using System;
 using UnityEngine;

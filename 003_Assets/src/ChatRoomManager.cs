@@ -74,7 +74,7 @@ public class ChatRoomManager : NetworkBehaviour
         }
         else
         {
-            CALobbyPlayer.self.CallCmdSendByServer(sender, type, msgBody);
+            CALobbyPlayer.self.CmdSendByServer(sender, type, msgBody);
         }
     }
 

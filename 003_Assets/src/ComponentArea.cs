@@ -103,7 +103,7 @@ public class ComponentArea : ComponentBase {
         mainCollider.enabled = true;
         spriteRenderer.sortingLayerName = "Ground";
         spriteRenderer.sortingOrder = -10;
-        if (GameConfig.gameMode == GameMode.Gaming) {
+        if (GameConfig.gameMode == GameMode.StoryMode) {
             spriteRenderer.color = Color.clear;
         }
     }

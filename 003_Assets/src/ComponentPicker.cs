@@ -1,10 +1,8 @@
-using DallaRoGames.CarTrafficSolution;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using RenvolorASAPI;
 
 public class ComponentPicker : TogglePickerBase
 {

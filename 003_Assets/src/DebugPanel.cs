@@ -1,4 +1,3 @@
-using DallaRoGames.CarTrafficSolution;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -29,7 +29,7 @@ public class EndPoint : ComponentBase
     public override void Run()
     {
         base.Run();
-        if (GameConfig.gameMode == GameMode.EditMap)
+        if (GameConfig.gameMode == GameMode.MapEditing)
         {
             spriteRenderer.enabled = false;
             transform.Find("Shadow").gameObject.SetActive(false);

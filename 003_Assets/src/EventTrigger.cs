@@ -167,12 +167,12 @@ public class EventTrigger : ComponentBase
 
         if (m_Temp2ndPlayAction != null)
         {
-            if (GameConfig.gameMode == GameMode.Normal && !SaveManager.instance.currentSave.IsClear())
+            if (GameConfig.gameMode == GameMode.StoryMode && !SaveManager.instance.currentSave.IsClear())
             {
                 return;
             }
         }
-        if (pa.masterType != PlayerType.MainCar)
+        if (pa.masterType != MasterType.Player)
             return;
 
         if (SelfActionGroup.ActionEvent == StoryEvent.Event_ReachArea)

@@ -318,7 +318,7 @@ public class GameCamera : MonoBehaviour {
         cameraPos = Vector2.SmoothDamp(cameraPos, (Vector2)m_FollowedTarget.position + m_MoveUnit, ref m_CameraVelocity, m_CameraTweenTime, maxTweenSpeed, Time.fixedDeltaTime);
       }
       else {
-        if (GameConfig.gameMode == GameMode.Story || GameConfig.gameMode == GameMode.MapEditing) {
+        if (GameConfig.gameMode == GameMode.StoryMode || GameConfig.gameMode == GameMode.MapEditing) {
           cameraPos = Vector2.SmoothDamp(cameraPos, (Vector2)m_FollowedTarget.position, ref m_CameraVelocity, m_CameraTweenTime, maxTweenSpeed, Time.fixedDeltaTime);
         }
       }

@@ -1,4 +1,3 @@
-using SimpleJson;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -169,7 +168,7 @@ public class GameDataManager : MonoBehaviour {
     }
 
     
-    public static bool AddRepairTicket(int count) {
+    public static bool AddRepairTicket(int count = 1) {
 
         GameData data = currentGameData;
         if (data != null) {

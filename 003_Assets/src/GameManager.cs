@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using DG.Tweening;
 using LitJson;
-using DallaRoServerCommon.DB;
+using CAcidServerCommon.DB;
 
 public delegate void OnExitGameEventHandler();
 
@@ -532,7 +532,7 @@ public class GameManager : NetworkBehaviour
     }
     void OnGameWin()
     {
-        if (MapPackInfo.CurrentMapPackInfo.packType == MapPackType.ArcadeMap)
+        if (MapPackInfo.CurrentMapPackInfo.packType == MapPackType.Normal)
         {
             SteamConnector.UnlockAchievement(Achievement.ACH_DRIVING);
         }

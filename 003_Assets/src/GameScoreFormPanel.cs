@@ -1,11 +1,8 @@
 using UnityEngine;
-using CAcidNetwork;
 using System.Collections.Generic;
 using CAcidServerCommon;
-using CAcidServerCommon.Network.Request;
 using DG.Tweening;
 using System.Collections;
-using CAcidNetwork.Model.User;
 using UnityEngine.UI;
 using System.Linq;
 using CAcidServerCommon.Model;

@@ -1,10 +1,7 @@
 using UnityEngine;
-using CAcidNetwork;
 using System.Collections.Generic;
 using CAcidServerCommon;
-using CAcidServerCommon.Network.Request;
 using DG.Tweening;
-using CAcidNetwork.Model.User;
 using UnityEngine.UI;
 using System.Linq;
 using CAcidServerCommon.Model;

@@ -104,7 +104,7 @@ public class GameSettingsInfo
         get;
         set;
     }
-    [DefaultValue(MouseButton.Right)]
+    [DefaultValue(MouseButton.MouseRight)]
     public MouseButton movementButton
     {
         get;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DallaRo.Helper;
 
 public class GlobalLoadingPage : MonoBehaviour {
     private List<string> m_Tips = new List<string>();

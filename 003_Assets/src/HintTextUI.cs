@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public class HintTextUI : MonoBehaviour
 {
-	public void ShowMessage(string msg, float time, float delay = 0.5f, Action callback = null)
+	public void ShowMessage(string msg, float time = 1f, float delay = 0.5f, Action callback = null)
 	{
 		base.gameObject.SetActive(true);
 		this.bgImage.color = this.bgOriginColor;

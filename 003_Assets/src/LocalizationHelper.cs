@@ -1,4 +1,3 @@
-using Language;
 
 public class LocalizationHelper
 {

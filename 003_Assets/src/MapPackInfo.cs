@@ -318,7 +318,7 @@ public class MapPackInfo
     /// </summary>
     public void ChangeSyncData(int type)
     {
-        if (packType == MapPackType.Activity)
+        if (packType == MapPackType.Normal)
         {
             if (!syncStateArr[type])
             {

@@ -1,10 +1,9 @@
 using UnityEngine;
 using System;
-using DallaRoServerCommon.DB;
+using CAcidServerCommon.DB;
 using DallaRo.Network.Server.Models;
-using DallaRoServerCommon.Model;
-using CalveRia;
-using DallaRoServerCommon;
+using CAcidServerCommon.Model;
+using CAcidServerCommon;
 using LitJson;
 
 public class MapPackRequestSendHandle
@@ -122,7 +121,7 @@ public class MapPackRequestSendHandle
         {
             Score = (int)GameManager.instance.selfScoreModel.mapExp,
             User = new User() { ID = UserInfoManager.instance.GetLoginUser().ID},
-            MapPack = new MapPackInfo() { GUID = MapPackInfo.CurrentMapPackInfo.GUID },
+            MapPack = new CAcidServerCommon.Model.MapPackInfo() { GUID = MapPackInfo.CurrentMapPackInfo.GUID },
             MapProgress = GameManager.instance.GetCurrentMapPackProgress(),
             PackType = (int)MapPackInfo.CurrentMapPackInfo.packType,
             CompleteTimes = MapPackInfo.CurrentMapPackInfo.completeTimes,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using LitJson;
-using NetPlayComponents;
 
 using UnityEngine.Networking;
 public class LineRect : MonoBehaviour

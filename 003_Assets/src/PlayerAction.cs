@@ -9,7 +9,7 @@ public class PlayerAction : NetworkBehaviour {
     public CharacterModel characterModel { get; set; }
 
     private void LoadCharacterModel() {
-        if (GameConfig.gameMode == GameMode.SinglePlaying) {
+        if (GameConfig.gameMode == GameMode.StoryMode) {
             characterModel = CharacterManager.instance.FindCharacterModelById(characterId);
         }
     }
@@ -22,7 +22,7 @@ public class PlayerAction : NetworkBehaviour {
     public void SetCOD(CauseOfDeath cod,GameObject killer) {
         this.killer = killer;
         codRecorder = cod;
-        if (GameConfig.gameMode == GameMode.SinglePlaying) {
+        if (GameConfig.gameMode == GameMode.StoryMode) {
             SteamConnector.UnlockAchievement("ACH_COD_" + cod.ToString());
         }
         else if (GameConfig.gameMode == GameMode.MultiPlaying) {
@@ -272,7 +272,7 @@ public class PlayerAction : NetworkBehaviour {
             }
         }
         else {
-            if (GameConfig.gameMode == GameMode.SinglePlaying) {
+            if (GameConfig.gameMode == GameMode.StoryMode) {
                 if (value == true) {
                     if (CODCount < TRIGGER_COUNT) {
                         if (CODCount == 0) {
@@ -305,7 +305,7 @@ public class PlayerAction : NetworkBehaviour {
             if (value) {
                 SteamConnector.AddIntStat(Stat.DEATH_TIMES, 1);
                 int itemsCount = SteamConnector.GetIntStat(Stat.DEATH_TIMES);
-                if (GameConfig.gameMode == GameMode.SinglePlaying) {
+                if (GameConfig.gameMode == GameMode.StoryMode) {
                     if (TalkMsgUI.instance.isShow) {
                         SteamConnector.AddIntStat(Stat.COD_STORYTALK, 1);
                         SteamConnector.UnlockAchievement(Achievement.ACH_WHATSAY);
@@ -482,7 +482,7 @@ public class PlayerAction : NetworkBehaviour {
 
         TipDisplay.instance.Hide();
         switch (GameConfig.gameMode) {
-            case GameMode.SinglePlaying:
+            case GameMode.StoryMode:
                 effectedByTerrain = true;
                 break;
             case GameMode.MultiPlaying:
@@ -496,7 +496,7 @@ public class PlayerAction : NetworkBehaviour {
                 break;
         }
         if (GameManager.instance != null) {
-            if (GameManager.instance.currentGameState != GameManager.GameState.Ready) {
+            if (GameManager.instance.currentGameState != GameManager.GamingState.GamePlaying) {
                 canControl = false;
                 return;
             }
@@ -507,7 +507,7 @@ public class PlayerAction : NetworkBehaviour {
         }
         UpdateCameraStatus(false);
 
-        if (GameConfig.gameMode != GameMode.SinglePlaying) {
+        if (GameConfig.gameMode != GameMode.StoryMode) {
             StartPoint sp = MapCreater.instance.startPoint;
             this.transform.position = revivePos;
             this.transform.rotation = sp.startRotation;
@@ -805,7 +805,7 @@ public class PlayerAction : NetworkBehaviour {
         m_SyncRotComp.enabled = m_SyncPosComp.enabled;
 
         effectedByTerrain = true;
-        if (self == null && masterType == MasterType.Local) {
+        if (self == null && masterType == MasterType.Player) {
             if (GameConfig.gameMode == GameMode.MapEditing) {
                 self = this;
             } else if (GameConfig.gameMode == GameMode.MultiPlaying) {
@@ -819,7 +819,7 @@ public class PlayerAction : NetworkBehaviour {
 
         exTerrainEffect = TerrainEffect.None;
 
-        if (GameConfig.gameMode != GameMode.SinglePlaying) {
+        if (GameConfig.gameMode != GameMode.StoryMode) {
             transform.rotation = MapCreater.instance.startPoint.startRotation;
         }
         controlMode = ControlMode.AxisMove;
@@ -845,7 +845,7 @@ public class PlayerAction : NetworkBehaviour {
                     }
                 }
                 break;
-            case GameMode.SinglePlaying:
+            case GameMode.StoryMode:
                 break;
         }
 
@@ -1169,7 +1169,7 @@ public class PlayerAction : NetworkBehaviour {
 
             switch (controlMode) {
                 case ControlMode.AxisMove:
-                    if (masterType != MasterType.Local) {
+                    if (masterType != MasterType.Player) {
                         goto case ControlMode.MouseMove;
                     }
                     if (!PlayerActionInputManager.instance.allInput) {
@@ -1404,7 +1404,7 @@ public class PlayerAction : NetworkBehaviour {
         //Revive Check	
         if (isDead == true) {
             if (GameConfig.gameMode == GameMode.MultiPlaying) {
-                if (GameManager.instance.currentGameState == GameManager.GameState.Ready) {
+                if (GameManager.instance.currentGameState == GameManager.GamingState.GamePlaying) {
                     if (reviveMode == ReviveMode.Self) {
                         m_ReviveWatingTime -= Time.deltaTime;
                         if (m_ReviveWatingTime <= 0) {
@@ -1474,7 +1474,7 @@ public class PlayerAction : NetworkBehaviour {
                 break;
         }
 
-        if (GameConfig.gameMode == GameMode.SinglePlaying) {
+        if (GameConfig.gameMode == GameMode.StoryMode) {
             if (m_AchGIFFlag && m_AchGIFCount < GIF_COUNT) {
                 m_AchGIFTimer += Time.deltaTime;
                 if (m_AchGIFTimer < 10f) {
@@ -1514,7 +1514,7 @@ public class PlayerAction : NetworkBehaviour {
         if (m_AchHaveARestFlag) {
             m_AchHaveARestTimer += Time.deltaTime;
             if (actualRunSpeed == 0) {
-                if (GameConfig.gameMode == GameMode.SinglePlaying) {
+                if (GameConfig.gameMode == GameMode.StoryMode) {
                     if (m_AchHaveARestTimer >= 60f) {
                         SteamConnector.UnlockAchievement(Achievement.ACH_HAVE_A_REST);
                     }
@@ -1527,7 +1527,7 @@ public class PlayerAction : NetworkBehaviour {
     }
 
     private bool CheckCanExecuteInputOrder() {
-        if (masterType != MasterType.Local) {
+        if (masterType != MasterType.Player) {
             return false;
         }
         if (isFocus == false) {
@@ -1613,7 +1613,7 @@ public class PlayerAction : NetworkBehaviour {
     }
 
     private void OnDestroy() {
-        if (masterType != MasterType.Local) {
+        if (masterType != MasterType.Player) {
             return;
         }
 

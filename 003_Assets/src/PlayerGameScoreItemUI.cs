@@ -74,7 +74,7 @@ public class PlayerGameScoreItemUI : MonoBehaviour
             return;
         }
 
-        if (GameManager.instance.currentGameState != GameState.GameOver && !isAddExpAnimation)
+        if (GameManager.instance.currentGameState != GameManager.GamingState.GameLost && !isAddExpAnimation)
         {
             GameScoreFormPanel.instance.expSliderHelper.SetDefaultValue(((float)model.levelScore) / (float)GameConfig.GetNextLevelNeedExp(model.level));
             // 播放加本次经验值的动画

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Collections.Generic;
-using CompleteProject;
 
 //游戏数据结构存储部分
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TelvaTix;
 
 public class PlayerManager : MonoBehaviour
 {
@@ -196,7 +195,7 @@ public class PlayerManager : MonoBehaviour
 
         player.playerState = PlayerState.Normal;
 
-        player.terrainEffect = player.exTerrainEffect = TerrainEffect.Normal;
+        player.terrainEffect = player.exTerrainEffect = TerrainEffect.None;
 
         if (SavePoint.current != null)
         {
@@ -291,7 +290,7 @@ public class PlayerManager : MonoBehaviour
             }
             Invoke("BothDeadDetect", 1);
         }
-        StartCoroutine(TelvaTix.TelvaTix.DelayDoAction_Coroutine(0.5f, () => { ActionGroupController.instance.StopCurrentGroupAction(); }));
+        StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.5f, () => { ActionGroupController.instance.StopCurrentGroupAction(); }));
         if (!GameOverPanel.instance.isShow) GameOverPanel.instance.Show(player.codRecorder, 1);
     }
 
@@ -353,7 +352,7 @@ public class PlayerManager : MonoBehaviour
     {
         if (!canSwitchPlayer) return;
         canSwitchPlayer = false;
-        StartCoroutine(TelvaTix.TelvaTix.DelayDoAction_Coroutine(0.2f, () => canSwitchPlayer = true));
+        StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.2f, () => canSwitchPlayer = true));
 
         if (primaryPlayer == null)
         {

@@ -1,4 +1,3 @@
-using NationalUI;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -20,7 +20,7 @@ public class Reward_FreedomDrive : RewardBase {
     protected override void OnStart() {
         base.OnStart();
         PlayerAction.self.canFreeDrive = true;
-        PlayerAction.self.terrainEffect = PlayerAction.self.exTerrainEffect = TerrainEffect.Normal;
+        PlayerAction.self.terrainEffect = PlayerAction.self.exTerrainEffect = TerrainEffect.None;
     }
 
     protected override void OnComplete() {

@@ -28,9 +28,9 @@ public class Reward_PortalDevice : RewardBase
         else if (GameConfig.gameMode == GameMode.MultiPlaying)
         {
             if (NetworkServer.active)
-                PlayerAction.self.CallRpcPlacePortal(PlayerAction.self.transform.position, PlayerAction.self.transform.eulerAngles.z);
+                PlayerAction.self.RpcPlacePortal(PlayerAction.self.transform.position, PlayerAction.self.transform.eulerAngles.z);
             else
-                PlayerAction.self.CallCmdPlacePortal(PlayerAction.self.transform.position, PlayerAction.self.transform.eulerAngles.z);
+                PlayerAction.self.CmdPlacePortal(PlayerAction.self.transform.position, PlayerAction.self.transform.eulerAngles.z);
         }
     }
 

@@ -13,7 +13,7 @@ public class Reward_StrongTeamLifeProp : RewardBase
 
         if (GameConfig.gameMode == GameMode.MultiPlaying) {
             if (!UnityEngine.Networking.NetworkServer.active) {
-                CALobbyPlayer.self.CallCmdAddRewardByNetId(this.targetPlayer.netId, RewardType.StrongTeamLifeProp);
+                CALobbyPlayer.self.CmdAddRewardByNetId(this.targetPlayer.netId, RewardType.StrongTeamLifeProp);
             }
         }
     }

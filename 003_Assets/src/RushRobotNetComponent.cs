@@ -1,4 +1,3 @@
-using CalveRia;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -167,7 +167,7 @@ public class SavePoint : ComponentBase
             return;
         }
 
-        if (player.masterType != PlayerMasterType.Challenger)
+        if (player.masterType != MasterType.Player)
         {
             return;
         }

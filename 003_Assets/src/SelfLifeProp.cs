@@ -14,6 +14,6 @@ public class SelfLifeProp : PickablePropBase
     {
         base.OnPick(player);
 
-        player.CallTargetSetLifeSync(player.connectionToClient, player.leftLifes+1);
+        player.TargetSetLifeSync(player.connectionToClient, player.leftLifes+1);
     }
 }

@@ -131,9 +131,9 @@ public class Skill_Detector : SkillBase
         if (targetPlayer.isLocalPlayer)
         {
             if (targetPlayer.isServer)
-                targetPlayer.CallRpcUseDetectorSkill();
+                targetPlayer.RpcUseDetectorSkill();
             else
-                targetPlayer.CallCmdUseDetectorSkill();
+                targetPlayer.CmdUseDetectorSkill();
         }
     }
 

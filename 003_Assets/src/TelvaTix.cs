@@ -59,7 +59,7 @@ public static class TelvaTix
 		return GetTrue2DEulerAngles (targeTransform.position - selfTransform.position); 
 	}
 
-	public static float GetAngleByEulerAngle (Vector3 vec)
+	public static float GetAngleByEulerAngle (this Vector3 vec)
 	{
 		return GetTrue2DEulerAngles (vec).z + 90;
 	}
@@ -70,7 +70,7 @@ public static class TelvaTix
 		action ();
 	}
 
-	public static float GetSliderValueOnShow (float value)
+	public static float GetSliderValueOnShow (this float value)
 	{
 		return (float)(Math.Round (value, 1));
 	}

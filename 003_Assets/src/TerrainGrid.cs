@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
 
 public class TerrainGrid : GroundGrid
 {
@@ -1096,7 +1095,7 @@ public class TerrainGrid : GroundGrid
             switch (TerrainPicker.instance.currentTerrain.layer)
             {
                 case 0:
-                    if (TerrainPicker.instance.fillMode == FillMode.Pencil)
+                    if (TerrainPicker.instance.fillMode == TerrainFillMode.Single)
                     {
                         model = TerrainPicker.instance.currentTerrain;
                     }

@@ -1,7 +1,6 @@
 using DallaRo.Network.Server.Models;
-using DallaRoServerCommon.DB;
-using DallaRoServerCommon.Model;
-using CalveRia;
+using CAcidServerCommon.DB;
+using CAcidServerCommon.Model;
 using UnityEngine;
 
 public class UserInfoManager : MonoBehaviour

@@ -1,6 +1,6 @@
 using DallaRo.Network.Server.Models;
-using DallaRoServerCommon.DB;
-using DallaRoServerCommon.Model;
+using CAcidServerCommon.DB;
+using CAcidServerCommon.Model;
 using System.Collections.Generic;
 using UnityEngine;
 
