@@ -275,7 +275,7 @@ public partial class MapCreater : MonoBehaviour
             case GameMode.MultiPlaying:
 
                 break;
-            case GameMode.SinglePlaying:
+            case GameMode.StoryMode:
 
                 break;
         }
@@ -357,7 +357,8 @@ public partial class MapCreater : MonoBehaviour
 
         this.currentLayer = this.currentLayer;      //设置当前图层状态 临时使用
 
-        // 设置地形，地面网格 检查是否可见
+        // 设置地形，地面网格 检查是否可见（动态加载时已在解析网格信息时处理）
+        if (!needDynamicLoad)
         for (int x = 0; x < mapGridSize.height; x++)
         {
             allGroundGrids[0, x].isShow = false;
@@ -365,6 +366,7 @@ public partial class MapCreater : MonoBehaviour
             allTerrainGrids[0, x].terrainIndex = -1;
             allTerrainGrids[mapGridSize.width - 1, x].terrainIndex = -1;
         }
+        if (!needDynamicLoad)
         for (int y = 0; y < mapGridSize.width; y++)
         {
             allGroundGrids[y, 0].isShow = false;
@@ -577,7 +579,7 @@ public partial class MapCreater : MonoBehaviour
         int currentOperCount = 0;
 
         string jsonString = string.Empty;
-        if (fileType == MapFileType.Resource)
+        if (fileType == MapFileType.Resources)
         {
             TextAsset obj = Resources.Load(filePath) as TextAsset;
             jsonString = obj.text;
@@ -932,20 +934,20 @@ public partial class MapCreater : MonoBehaviour
             {
                 for (int j = 0; j < range.height; j++)
                 {
-                    GroundGrid gg = PoolRepertory.spriteGridsPool.Spawn("GroundGrid").GetComponent<GroundGrid>();
-                    gg.transform.position = new Vector2(100000, 100000);
-                    gg.isInteractive = false;
-                    m_GroundGridList[i, j] = gg;
+                    GroundGrid newGG = PoolRepertory.spriteGridsPool.Spawn("GroundGrid").GetComponent<GroundGrid>();
+                    newGG.transform.position = new Vector2(100000, 100000);
+                    newGG.isInteractive = false;
+                    m_GroundGridList[i, j] = newGG;
 
-                    TerrainGrid tg = PoolRepertory.spriteGridsPool.Spawn("TerrainGrid").GetComponent<TerrainGrid>();
-                    tg.transform.position = new Vector2(100000, 100000);
-                    tg.isInteractive = false;
-                    m_TerrainGridList[i, j] = tg;
+                    TerrainGrid newTG = PoolRepertory.spriteGridsPool.Spawn("TerrainGrid").GetComponent<TerrainGrid>();
+                    newTG.transform.position = new Vector2(100000, 100000);
+                    newTG.isInteractive = false;
+                    m_TerrainGridList[i, j] = newTG;
 
-                    TerrainGrid tg1 = PoolRepertory.spriteGridsPool.Spawn("TerrainGrid").GetComponent<TerrainGrid>();
-                    tg1.transform.position = new Vector2(100000, 100000);
-                    tg1.isInteractive = false;
-                    m_TerrainGrid_1List[i, j] = tg1;
+                    TerrainGrid newTG1 = PoolRepertory.spriteGridsPool.Spawn("TerrainGrid").GetComponent<TerrainGrid>();
+                    newTG1.transform.position = new Vector2(100000, 100000);
+                    newTG1.isInteractive = false;
+                    m_TerrainGrid_1List[i, j] = newTG1;
                 }
             }
             m_LoadDynamicInit = true;
@@ -1414,7 +1416,7 @@ public partial class MapCreater : MonoBehaviour
 
             AudioManager.instance.PlayBGM(BGM.EndlessWinter_2, true, 1.0f, 0.25f);
         }
-        else if (GameConfig.gameMode == GameMode.SinglePlaying)
+        else if (GameConfig.gameMode == GameMode.StoryMode)
         {
             GameCamera.instance.canMove = true;
 

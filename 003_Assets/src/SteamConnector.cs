@@ -24,7 +24,10 @@ public class SteamConnector : MonoBehaviour {
     public static event Action<string> OnNameChanged;
 
 
+    Callback<PersonaStateChange_t> m_PersonaStateChange;
+
     void Awake() {
+        m_PersonaStateChange = Callback<PersonaStateChange_t>.Create(OnStateChanged);
     }
 
     // Use this for initialization
@@ -71,7 +74,8 @@ public class SteamConnector : MonoBehaviour {
     #region 统计和成就
 
     public static void UnlockAchievement(string achievementName) {
-        return;
+        SteamUserStats.SetAchievement(achievementName);
+        SubmitChanges();
     }
 
     public static void UnlockAchievement(Achievement achievement) {
@@ -79,7 +83,7 @@ public class SteamConnector : MonoBehaviour {
     }
 
     public static void AddIntStat(string statName, int addValue) {
-        return;
+        SetIntStat(statName, GetIntStat(statName) + addValue);
     }
 
     public static void AddIntStat(Stat stat, int addValue) {
@@ -88,7 +92,8 @@ public class SteamConnector : MonoBehaviour {
     }
 
     public static void SetIntStat(string statName, int value) {
-        return;
+        SteamUserStats.SetStat(statName, value);
+        SubmitChanges();
     }
 
     public static void SetIntStat(Stat stat, int value) {
@@ -98,6 +103,7 @@ public class SteamConnector : MonoBehaviour {
 
     public static int GetIntStat(string statName) {
         int value = 0;
+        SteamUserStats.GetStat(statName, out value);
         return value;
     }
 
@@ -106,12 +112,13 @@ public class SteamConnector : MonoBehaviour {
     }
 
     public static void ResetAllAchievements() {
-
+        SteamUserStats.ResetAllStats(true);
+        SubmitChanges();
 
     }
 
     public static bool SubmitChanges() {
-        return false;
+        return SteamUserStats.StoreStats();
     }
 
     #endregion
