@@ -170,6 +170,7 @@ public class L10NManager : MonoBehaviour
     public void LoadAllL10NFiles()
     {
         m_L10FileDic.Clear();
+        m_L10DisplayNameDic.Clear();
 
         string[] languageFiles = AndroidAPI.GetStreamingAssetsFiles("Language");
         Debug.Log("Find " + languageFiles.Length + "language files");

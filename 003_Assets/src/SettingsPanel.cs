@@ -207,7 +207,7 @@ public class SettingsPanel : FullScreenDialogBase
     {
         MessageBox.ShowConfirm(L10NManager.instance["ui_label_hint"], L10NManager.instance["ui_label_settings_reset"] + "?", () =>
         {
-            GameSettingsInfo.Current = GameSettingsInfo.Default;
+            GameSettingsInfo.Current = GameSettingsInfo.CreateDefault();
             this.ConfigUIWithGameSettingsInfo(GameSettingsInfo.Current);
         }, null);
     }
