@@ -41,8 +41,8 @@ public class PlayerDeadPoint : MonoBehaviour {
 
                     /*服务器执行*/
                     GameManager.instance.OnMapEvent(GameManager.MapEvent.RescureOther, rescuer.gameObject, false);
-                    NetworkServer.SendToClient(targetPlayer.connectionToClient.connectionId, 670, new NetworkSystem.StringMessage(rescuer.playerName));
-                    NetworkServer.SendToClient(rescuer.connectionToClient.connectionId, 675, new NetworkSystem.StringMessage(targetPlayer.playerName + "#" + targetPlayer.codRecorder));
+                    NetworkServer.SendToClient(targetPlayer.connectionToClient.connectionId, 670, new UnityEngine.Networking.NetworkSystem.StringMessage(rescuer.playerName));
+                    NetworkServer.SendToClient(rescuer.connectionToClient.connectionId, 675, new UnityEngine.Networking.NetworkSystem.StringMessage(targetPlayer.playerName + "#" + targetPlayer.codRecorder));
 
                     targetPlayer.hasResucred = true;
                 }

@@ -44,6 +44,8 @@ namespace UnityEngine
         public int GetInteger(string name) { return Get<int>(name); }
         public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, true); }
         public void ResetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, false); }
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        public void SetLayerWeight(int layerIndex, float weight) { layerWeights[layerIndex] = weight; }
 
         public void Play(string stateName) { Play(stateName, 0, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
