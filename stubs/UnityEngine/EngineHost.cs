@@ -103,6 +103,9 @@ namespace UnityEngine
         {
             for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
                 if (File.Exists(Path.Combine(d.FullName, "CAcid.sln"))) return d.FullName;
+            // Built outside the checkout: the checkout this stand-in was built from.
+            foreach (var m in typeof(EngineHost).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false))
+                if (((System.Reflection.AssemblyMetadataAttribute)m).Key == "CheckoutFolder") return ((System.Reflection.AssemblyMetadataAttribute)m).Value;
             return Directory.GetCurrentDirectory();
         }
 
