@@ -227,7 +227,7 @@ public class ActionGroup : MonoBehaviour {
     public void StartRunActionGroup() {
         IsRunning = true;
         m_TempReTriggerAction = this.GetAction<ReTriggerAction>();
-        StartCoroutine(RunAction());
+        StartCoroutine("RunAction");
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ public class ActionGroup : MonoBehaviour {
                     item.StopAction();
                 }
             }
-            StopCoroutine(RunAction());
+            StopCoroutine("RunAction");
             IsRunning = false;
             CurrentAction = null;
         }
@@ -329,7 +329,7 @@ public class ActionGroup : MonoBehaviour {
     /// 动作组中的所有动作都执行完毕 动作组运行完毕
     /// </summary>
     void GroupActionEnd() {
-        StopCoroutine(RunAction());
+        StopCoroutine("RunAction");
         IsAllOver = true;
         IsRunning = false;
         CurrentAction = null;

@@ -78,7 +78,6 @@ public class ActionGroupController : MonoBehaviour {
     /// 重新开始当前动作组
     /// </summary>
     public void ReStartCurrentActionGroup() {
-        LastTriggerActionGroup = null;
         foreach (ActionGroup actionGroup in playingActionGroup) {
             actionGroup.ReSetActionGroup();
             actionGroup.StartRunActionGroup();

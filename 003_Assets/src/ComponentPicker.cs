@@ -278,6 +278,7 @@ public class ComponentPicker : TogglePickerBase
         if (MapCreater.instance.allPlacedComponents.Contains(component))
         {
             MapCreater.instance.allPlacedComponents.Remove(component);
+            MapCreater.instance.AllPlacedComponentDict.Remove(component.GetComponentID());
             component.OnRemoved();
             Destroy(component.gameObject);
             if (GameConfig.gameMode == GameMode.MapEditing && !component.name.StartsWith("Helper_"))

@@ -427,6 +427,7 @@ public partial class MapCreater : MonoBehaviour
         }
         UnityExtendAPI.RemoveChildren(componentLayer);
         allPlacedComponents.Clear();
+        AllPlacedComponentDict.Clear();
         UnityExtendAPI.RemoveChildren(helperLayer);
     }
 
@@ -446,6 +447,7 @@ public partial class MapCreater : MonoBehaviour
             Destroy(component.gameObject);
         }
         allPlacedComponents.Remove(component);
+        AllPlacedComponentDict.Remove(component.GetComponentID());
     }
 
     public bool isLoadFromFile { get; set; }

@@ -51,6 +51,7 @@ public class MapPackEditPanel : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        RegistAction();
     }
 
     /// <summary>
@@ -203,7 +204,6 @@ public class MapPackEditPanel : MonoBehaviour
     void OnEnable()
     {
         LoadAllMapPacksData();
-        RegistAction();
         LoadMapsData();
         ShowMapData();
         ShowMapPackDetails();

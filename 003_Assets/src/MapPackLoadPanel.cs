@@ -74,7 +74,7 @@ public class MapPackLoadPanel : MonoBehaviour
 
     public void DelectMapPack()
     {
-        string pathFile = CommonTools.MAPPACK_FILE_PATH + currentMapPackInfo.fileName + ".pack";
+        string pathFile = MapCreater.instance != null && MapCreater.instance.IsStoryEditMode ? CommonTools.STORY_MAPPACK_FILE_PATH + currentMapPackInfo.fileName + ".json" : CommonTools.MAPPACK_FILE_PATH + currentMapPackInfo.fileName + ".pack";
         if (File.Exists(pathFile))
         {
             File.Delete(pathFile);
