@@ -116,11 +116,11 @@ public class LobbyChatClient : MonoBehaviour
             m_TcpSession.Connected += OnConnected;
             m_TcpSession.Closed += OnClosed;
             m_TcpSession.DataReceived += OnDataReceived;
+            m_TcpSession.Error += OnError;
         }
 
         m_TcpSession.Connect(new IPEndPoint(IPAddress.Parse(serverIP), serverPort));
         SendHeartbeatMessageLoop(10);
-        m_TcpSession.Error += OnError;
     }
 
     public void Disconnect()
@@ -253,7 +253,10 @@ public class LobbyChatClient : MonoBehaviour
             {
                 m_TcpSession.Connect(new IPEndPoint(IPAddress.Parse(serverIP), serverPort));
                 if (m_TcpSession.IsConnected)
+                {
+                    SendHeartbeatMessageLoop(10);
                     break;
+                }
                 else
                     Thread.Sleep(reconnectInterval * 1000);
             }

@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 public class HttpManager : MonoBehaviour {
 
     public static HttpManager instance { get; private set; }
-    public const string API_URL = "http://203.0.113.10:8080/game-cms-test/api/";
+    public static string API_URL { get { return GameConfig.configFile["CmsApiUrl"]; } }
 
     // Use this for initialization
     void Awake() {

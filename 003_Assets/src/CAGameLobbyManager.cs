@@ -33,9 +33,9 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
     private GameObject m_ChatRoomManager;
 
     //服务端域名
-    private const string LOBBY_API_URL = "http://203.0.113.10/LobbyServer/Lobby/";
+    private static string LOBBY_API_URL { get { return GameConfig.configFile["LobbyApiUrl"]; } }
     //服务器IP
-    private const string SERVER_PUBLIC_IP = "203.0.113.10";
+    private static string SERVER_PUBLIC_IP { get { return GameConfig.configFile["ServerPublicIP"]; } }
     //IP获取地址
     private const string PUBLIC_IP_GET_ADDRESS = "http://pv.sohu.com/cityjson?ie=utf-8";
 
@@ -318,7 +318,7 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
             GameMsg playerScoreMsg = msg.ReadMessage<GameMsg>();
             string body = playerScoreMsg.body;
             string jsonPacket = playerScoreMsg.json;
-            if (body.Equals("SB"))
+            if (body.Equals("SB") || body.Equals("GTS"))
             {
                 PlayerActionScore.UpdateOnePlayerScore(jsonPacket);
             }
@@ -496,7 +496,7 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
         NetworkServer.SendToAll((short)666, gameStartMsg);
 
         hostGameRoomInfo.isPlaying = true;
-        StartCoroutine(netLobbyManager.UpdateRoomState(hostGameRoomInfo.roomID, 1));
+        if (!isLANGame) StartCoroutine(netLobbyManager.UpdateRoomState(hostGameRoomInfo.roomID, 1));
     }
 
     #endregion
@@ -561,7 +561,7 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
 
     void OnPlaySceneWasLoaded()
     {
-        StartCoroutine(GameManager.instance.ReCreateMap());
+        StartCoroutine(GameManager.instance.ReCreateMap(true));
     }
 
     //合并后不走预制体这条路直接在场景中生成就行

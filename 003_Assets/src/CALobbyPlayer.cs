@@ -211,6 +211,7 @@ public class CALobbyPlayer : AdvanceNetworkLobbyPlayer
 
     void OnDestroy()
     {
+        SteamConnector.OnNameChanged -= SteamConnector_OnNameChanged;
         if (this.isServer)
         {
             string[] playerLeaveString = CommonTools.GetL10NParts(L10NManager.instance["ui_message_playerleaveroom"]);

@@ -463,7 +463,7 @@ public class GameManager : NetworkBehaviour
         {
             RpcOnUpdatePlayersGameData();
         }
-        else if (isClient && isLocalPlayer)
+        else if (isClient)
         {
             CALobbyPlayer.self.CmdUpdateScoreModel();
         }

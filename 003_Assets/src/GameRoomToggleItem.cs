@@ -47,6 +47,11 @@ public class GameRoomToggleItem : MonoBehaviour, IPointerClickHandler
 
     public Image line;
     public Sprite[] lineSprites;
+    private void Awake()
+    {
+        toggle = GetComponent<IndexToggle>();
+    }
+
     private void Start()
     {
         ResetLineStyle();

@@ -170,6 +170,7 @@ public class LANGamePage : CAPageBase {
 
     private void RecvCallback(IAsyncResult result) {
         IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
+        if (m_UdpRecvClient.Client == null) return; //已关闭（OnDestroy）
         var infoBytes = m_UdpRecvClient.EndReceive(result, ref remotePoint);
         object obj = FormatterHelper.Deserialize(infoBytes);
         if (obj == null) {
@@ -320,12 +321,11 @@ public class LANGamePage : CAPageBase {
             go.SetActive(false);
         });
         for (int i = 0; i < m_GameRoomInfos.Count; i++) {
-            if (m_GameRoomInfos.Count <= m_GameRoomItemPool.Count) {
-                m_GameRoomItemPool[i].SetActive(true);
-                m_GameRoomItemPool[i].GetComponent<GameRoomToggleItem>().model = m_GameRoomInfos[i];
-            } else {
-                CreateGameRoomToggleItem().SetActive(true); //制作
+            if (i >= m_GameRoomItemPool.Count) {
+                CreateGameRoomToggleItem(); //制作
             }
+            m_GameRoomItemPool[i].SetActive(true);
+            m_GameRoomItemPool[i].GetComponent<GameRoomToggleItem>().model = m_GameRoomInfos[i];
         }
         //有无可用房间的判断效果：显示或隐藏“无机参战~”条目
         noneGameLabel.SetActive(m_GameRoomInfos.Count == 0);

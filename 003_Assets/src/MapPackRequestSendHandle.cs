@@ -88,7 +88,7 @@ public class MapPackRequestSendHandle
     public MapPackInfo DownloadMapPack(string mapPackGuid)
     {
         string rec = HttpSendManager.instance.Send(
-            "MapPackInfo/GetMapPackJson?mappackid="+mapPackGuid, string.Empty, "Get");
+            "MapPackInfo/GetMapPackJson?mappackid="+mapPackGuid, string.Empty, "GET");
         ReturnMessage backMsg = JsonMapper.ToObject<ReturnMessage>(rec);
         if (backMsg.IsSuccess)
         {

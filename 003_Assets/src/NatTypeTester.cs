@@ -76,7 +76,7 @@ public class NatTypeTester : MonoBehaviour {
         IPEndPoint ipEnd = new IPEndPoint(IPAddress.Any, 0);
         socket.Bind(ipEnd);
 
-        STUN_Result result = STUN_Client.Query("stun.ekiga.net", 3478, socket);
+        STUN_Result result = STUN_Client.Query(GameConfig.configFile["StunHost"], int.Parse(GameConfig.configFile["StunPort"]), socket);
         Debug.Log("nat类型：" + result.NetType);
         // Left empty when the reply has no public endpoint.
         publicIP = result.PublicEndPoint != null ? result.PublicEndPoint.Address.ToString() : string.Empty;

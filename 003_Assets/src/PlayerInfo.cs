@@ -173,6 +173,7 @@ public class PlayerInfo
             SqliteConnector.DBPlayerInfo.UpdateValues("PlayerInfo", new string[] { "name", "designation", "headportrait", "level" },
                 new string[] { playerName, designation, playerHeadPortrait, level.ToString() }, "id", "=", "0");
             Debug.Log("SAVE");
+            if (callBack != null) callBack.Invoke(new ReturnMessage() { IsSuccess = true });
         }
     }
 
@@ -218,7 +219,7 @@ public class PlayerInfo
                     string _portrait = FullTable.GetString(3);
                     int _level = FullTable.GetInt32(4);
 
-                    playerName = GameConfig.testUser.PlayerName;
+                    playerName = FullTable.GetString(1);
                     designation = _designation;
                     playerHeadPortrait = _portrait;
                     level = _level;

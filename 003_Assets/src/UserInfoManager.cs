@@ -22,6 +22,7 @@ public class UserInfoManager : MonoBehaviour
     void Awake()
     {
         instance = this;
+        GlobalObjectsController.OnApplicationQuitEvent += GlobalObjectsController_OnApplicationQuitEvent;
     }
 
     void GlobalObjectsController_OnApplicationQuitEvent()

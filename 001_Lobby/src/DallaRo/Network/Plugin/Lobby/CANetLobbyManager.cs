@@ -58,7 +58,7 @@ namespace DallaRo.Network.Plugin.Lobby
             using (UnityWebRequest www =  UnityWebRequest.Post(webApiUrl + "CreateRoom",FormatterHelper.SerializeToDictionary(gameRoomInfo)))
             {
                 yield return www.Send();
-                if (!www.isNetworkError)
+                if (!www.isNetworkError && !www.isHttpError)
                 {
                     result = 1;
                 }
