@@ -57,7 +57,7 @@ public class Boss_BCU : PatrolComponentBase
         if (sender.name == "Head")
         {
             PlayerAction componentInParent = sender.GetComponentInParent<PlayerAction>();
-            CancelInvoke("AbyssDetect");
+            componentInParent.CancelInvoke("AbyssDetect");
             componentInParent.transform.SetParent(base.transform);
             componentInParent.effectedByTerrain = false;
             componentInParent.wheelController.SetTrailActive(false);

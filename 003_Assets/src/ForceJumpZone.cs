@@ -113,7 +113,7 @@ public class ForceJumpZone : ComponentBase
             }
             m_NetComponent.DoActionSync(0, player.netId.Value.ToString());
             StopCoroutine("DoEffect");
-            StartCoroutine(DoEffect(player));
+            StartCoroutine("DoEffect", player);
         }
     }
 
@@ -129,7 +129,7 @@ public class ForceJumpZone : ComponentBase
             PlayerAction player = GameManager.instance.GetPlayerActionByNetId(netId);
             if (player != null)
             {
-                StartCoroutine(DoEffect(player));
+                StartCoroutine("DoEffect", player);
             }
         }
     }

@@ -14,10 +14,12 @@ public class NpcController : MonoBehaviour
 	void Awake ()
 	{
 		instance = this;
+		Messenger.AddListener<bool> ("StoryMode_LoadMapCompleted", OnStoryModeLoadMapComplete);
 	}
 
 	void OnDestroy ()
 	{
+		Messenger.RemoveListener<bool> ("StoryMode_LoadMapCompleted", OnStoryModeLoadMapComplete);
 	}
 
 	void OnStoryModeLoadMapComplete (bool isLoadNextScene)

@@ -1041,7 +1041,7 @@ public class PlayerAction : NetworkBehaviour {
         Stop();
         transform.position = pos;
         transform.rotation = rot;
-        m_TargetAngle = rot.z;
+        m_TargetAngle = rot.eulerAngles.z;
         m_TargetRotation = Quaternion.Euler(0, 0, m_TargetAngle);
     }
     public void Stop() {

@@ -102,7 +102,7 @@ public class PlayerActionInputManager : MonoBehaviour {
     }
 
     public bool IsInputMoveOrder() {
-        return allInput && !CommonTools.IsTouchedUI() && Input.GetMouseButtonDown(0);
+        return allInput && !CommonTools.IsTouchedUI() && Input.GetMouseButtonDown(movementButton);
     }
 
     public bool IsInputSkillOrder() {

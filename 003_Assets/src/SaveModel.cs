@@ -152,7 +152,6 @@ public class SaveModel {
         
         //保存到固定位置固定名字的 json 文件中
         TelvaTix.WriteFile(TelvaTix.SAVE_FILE_PATH, "Save" + SaveIndex + ".sav", jsonString);
-        isNewSave = isNew;
 
         yield return null;
         CurrentSaveState = SaveState.Ready;
@@ -166,6 +165,7 @@ public class SaveModel {
 
         //读取所保存的数据
         Load();
+        isNewSave = isNew;
     }
 
     //初始化存档

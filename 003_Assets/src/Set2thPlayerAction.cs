@@ -1,6 +1,6 @@
 /*
  * In story mode, turns the NPC currently held by NpcController into a second player. It spawns a
- * player of the same character at the NPC's position and rotation, clears the NPC and registers
+ * player of the character chosen in the editor at the NPC's position and rotation, clears the NPC and registers
  * the new player with PlayerManager. Multiplayer and map editing modes do nothing, and any other
  * mode value throws.
  */
@@ -47,10 +47,11 @@ public class Set2thPlayerAction : ActionBase {
                     return;
                 }
                 // The NPC is captured before ClearNpc runs, because clearing it first would leave
-                // nothing to copy the character, position and rotation from.
+                // nothing to copy the position and rotation from.
                 PlayerAction saveNpc = NpcController.instance.CurrentNpc;
-                PlayerAction secondPlayer = PlayerManager.instance.SpawnPlayerWithPositionAndRotation(saveNpc.characterId, saveNpc.transform.position, saveNpc.transform.rotation);
-                secondPlayer.characterId = saveNpc.characterId;
+                PlayerAction secondPlayer = PlayerManager.instance.SpawnPlayerWithPositionAndRotation(CharacterId, saveNpc.transform.position, saveNpc.transform.rotation);
+                secondPlayer.characterId = CharacterId;
+                secondPlayer.transform.position = saveNpc.transform.position;
                 NpcController.instance.ClearNpc();
                 PlayerManager.instance.SetNpcToSecondPlayer(secondPlayer);
                 break;

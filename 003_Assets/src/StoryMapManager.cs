@@ -316,7 +316,7 @@ public class StoryMapManager : MonoBehaviour
             });
         }
 
-        currentMapName = currentLevelItem.parentChapterItem.model.mapName;
+        if (!isLoadNextScene) currentMapName = currentLevelItem.parentChapterItem.model.mapName;
         if (string.IsNullOrEmpty(currentMapName))
         {
             Debug.LogError("地图加载失败");

@@ -1,0 +1,597 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace CAcid.Tests
+{
+    public class StoryTests
+    {
+        /// <summary>Sets a serialized field the way the engine fills it from a prefab.</summary>
+        static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+        static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
+
+        static FieldInfo Field(object target, string field)
+        {
+            var t = target.GetType();
+            FieldInfo f = null;
+            while (f == null && t != null) { f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); t = t.BaseType; }
+            return f;
+        }
+
+        /// <summary>An object with the given components, added inactive and then woken as a prefab instance is.</summary>
+        static GameObject Make(string name, params System.Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            foreach (var c in components) go.AddComponent(c);
+            return go;
+        }
+
+        /// <summary>The car prefab, as engine data: body, buffs, skills, "Head", wheels and trigger areas. Unless
+        /// running, its own Start and Update stay off and tests drive what they need.</summary>
+        static PlayerAction Player(bool running = false)
+        {
+            var player = Car("Player", running);
+            player.gameObject.SetActive(true);
+            return player;
+        }
+
+        static PlayerAction Car(string name, bool running = false)
+        {
+            var go = Make(name, typeof(Rigidbody2D), typeof(Animator), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteList),
+                typeof(BuffManager), typeof(SkillManager), typeof(SyncPosition), typeof(SyncRotation), typeof(PlayerAction));
+            go.GetComponent<SpriteList>().sprites = new Sprite[0];
+            var player = go.GetComponent<PlayerAction>();
+            GameObject Child(string name, Transform parent, params System.Type[] components)
+            {
+                var child = Make(name, components);
+                child.transform.SetParent(parent);
+                child.SetActive(true);
+                return child;
+            }
+            Child("Head", go.transform, typeof(BoxCollider2D));
+            player.shadow = Child("Shadow", go.transform, typeof(SpriteRenderer)).transform;
+            player.runSE = Child("RunSE", go.transform);
+            player.idleSE = Child("IdleSE", go.transform);
+            player.wheelController = Child("Wheels", go.transform, typeof(WheelTrailController)).GetComponent<WheelTrailController>();
+            for (int i = 0; i < 3; i++) Child("Trail" + i, player.wheelController.transform, typeof(ParticleSystem));
+            var areas = Child("Areas", go.transform).transform;
+            foreach (var area in new[] { "m_HeadTerrainInteractiveArea", "m_TailTerrainInteractiveArea", "m_DeadEffectsInteractiveArea" })
+                Set(player, area, Child(area, areas, typeof(BoxCollider2D), typeof(CollisionChecker2D)).GetComponent<CollisionChecker2D>());
+            player.characterId = 1;
+            player.buffManager = go.GetComponent<BuffManager>();
+            player.enabled = running;
+            go.tag = "Player";
+            return player;
+        }
+
+        /// <summary>A zone component with its trigger child, as the zone prefabs hold it.</summary>
+        static T Zone<T>() where T : ComponentBase
+        {
+            var go = Make(typeof(T).Name, typeof(T));
+            var trigger = Make("RuntimeEffectCollider", typeof(BoxCollider2D), typeof(CollisionChecker2D));
+            trigger.transform.SetParent(go.transform);
+            trigger.SetActive(true);
+            go.SetActive(true);
+            var zone = go.GetComponent<T>();
+            zone.Run();
+            return zone;
+        }
+
+        static void Touch(Component zone, Component player)
+        {
+            zone.transform.Find("RuntimeEffectCollider").gameObject.SendMessage("OnTriggerEnter2D", player.transform.Find("Head").GetComponent<Collider2D>());
+        }
+
+        static void Press(KeyCode key)
+        {
+            EngineHost.SetKey(key, true);
+            EngineHost.Step();
+            EngineHost.SetKey(key, false);
+            EngineHost.Step();
+        }
+
+        static void StartStory()
+        {
+            Messenger.Cleanup();
+            GameDataManager.currentGameData = null;
+            Game.Start();
+            GameConfig.gameMode = GameMode.StoryMode;
+            if (File.Exists(TelvaTix.SAVE_FILE_PATH + "Save0.sav")) File.Delete(TelvaTix.SAVE_FILE_PATH + "Save0.sav");
+            Make("Story", typeof(PlotManager), typeof(CollectionManager), typeof(CharacterManager), typeof(SaveManager)).SetActive(true);
+            var cam = Make("Main Camera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration),
+                typeof(UnityStandardAssets.ImageEffects.ColorCorrectionCurves), typeof(GameCamera));
+            cam.tag = "MainCamera";
+            cam.SetActive(true);
+            var players = Make("PlayerManager", typeof(CanvasGroup), typeof(Animator), typeof(UnityEngine.UI.Text), typeof(PlayerManager));
+            Set(players.GetComponent<PlayerManager>(), "m_RepairTicketLabel", players.GetComponent<UnityEngine.UI.Text>());
+            players.SetActive(true);
+            Make("Input", typeof(PlayerActionInputManager)).SetActive(true);
+            Make("Joystick", typeof(SingleJoystick), typeof(SingleJoystickTouchController)).SetActive(true);
+            var hud = Make("HUD", typeof(bl_HUDText), typeof(HUDManager));
+            hud.GetComponent<HUDManager>().HudText = hud.GetComponent<bl_HUDText>();
+            hud.SetActive(true);
+            EngineHost.StepFrames(3);
+            GameCamera.instance.canMove = true;
+            GameCamera.instance.cameraPosThreshold = new Vector2(100f, 100f);
+        }
+
+        /// <summary>A full-screen dialog with its background and window, the fields named given as engine data.</summary>
+        static T Dialog<T>(System.Action<T> fill, params (string field, System.Type type)[] parts) where T : FullScreenDialogBase
+        {
+            var go = Make(typeof(T).Name, typeof(RectTransform), typeof(T));
+            var dialog = go.GetComponent<T>();
+            dialog.background = Make("Background", typeof(CanvasGroup), typeof(UnityEngine.UI.Image)).GetComponent<CanvasGroup>();
+            dialog.window = Make("Window", typeof(RectTransform), typeof(CanvasGroup)).transform;
+            fill?.Invoke(dialog);
+            dialog.useAnimation = false;
+            foreach (var (field, type) in parts)
+            {
+                var part = Make(field, type == typeof(GameObject) ? new System.Type[0] : new[] { type });
+                part.transform.SetParent(dialog.window);
+                part.SetActive(true);
+                Set(dialog, field, type == typeof(GameObject) ? part : (object)part.GetComponent(type));
+            }
+            dialog.background.transform.SetParent(go.transform);
+            dialog.window.SetParent(go.transform);
+            dialog.background.gameObject.SetActive(true);
+            dialog.window.gameObject.SetActive(true);
+            go.SetActive(true);
+            EngineHost.StepFrames(1);
+            return dialog;
+        }
+
+        static GameOverPanel GameOver()
+        {
+            return Dialog<GameOverPanel>(null, ("m_CODAnimator", typeof(Animator)), ("m_CODDescLabel", typeof(UnityEngine.UI.Text)),
+                ("m_RetryButton", typeof(UnityEngine.UI.Button)), ("m_RepairButton", typeof(UnityEngine.UI.Button)),
+                ("m_CantRepairHint", typeof(UnityEngine.UI.Text)), ("m_AdIcon", typeof(GameObject)));
+        }
+
+        [Fact]
+        public void StorySaveFileKeepsPlotsAndTheNewSaveFlag()
+        {
+            StartStory();
+            Assert.True(File.Exists(TelvaTix.SAVE_FILE_PATH + "Save0.sav"));
+            var save = SaveManager.instance.currentSave;
+            Assert.True(save.isNewSave);
+            save.SavePlotList.Find(p => p.ID == 2).IsFinished = true;
+            SaveManager.instance.Save();
+            EngineHost.StepFrames(3);
+
+            var loaded = new SaveModel();
+            Assert.True(loaded.Load());
+            Assert.False(loaded.isNewSave);
+            Assert.True(loaded.SavePlotList.Find(p => p.ID == 2).IsFinished);
+            Assert.False(loaded.SavePlotList.Find(p => p.ID == 1).IsFinished);
+        }
+    
+
+        [Fact]
+        public void ZoneBuffsChangeSpeedAndRestoreItWhenTheyExpire()
+        {
+            StartStory();
+            var player = Player();
+            var fast = Zone<AccelerateZone>();
+            fast.speedChangeCount = 50f;
+            fast.buffLastTime = 0.5f;
+            var slow = Zone<DecelerationZone>();
+            slow.speedChangeCount = 25f;
+            slow.buffLastTime = 1f;
+
+            Touch(fast, player);
+            Touch(slow, player);
+            Assert.Equal(player.commonRunSpeed * 0.25f, player.buffRunSpeed, 3);
+            EngineHost.StepSeconds(0.7f);
+            Assert.Equal(-player.commonRunSpeed * 0.25f, player.buffRunSpeed, 3);
+            EngineHost.StepSeconds(0.5f);
+            Assert.Equal(0f, player.buffRunSpeed, 3);
+        }
+    
+
+        [Fact]
+        public void ASavePointBecomesTheRevivePointAndRetryRaisesTheRetryEvent()
+        {
+            StartStory();
+            var panel = GameOver();
+            var player = Player(true);
+            PlayerManager.instance.primaryPlayer = player;
+            var go = Make("SavePoint", typeof(Animator), typeof(SavePoint));
+            var area = Make("TriggerArea", typeof(BoxCollider2D), typeof(CollisionChecker2D));
+            area.transform.SetParent(go.transform);
+            area.SetActive(true);
+            Set(go.GetComponent<SavePoint>(), "triggerArea", area.GetComponent<CollisionChecker2D>());
+            go.transform.position = new Vector3(5f, 3f, 0f);
+            go.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+            go.SetActive(true);
+            int retries = 0;
+            System.Action onRetry = () => retries++;
+            Messenger.AddListener(StoryEvent.Event_Retry.ToString(), onRetry);
+
+            area.SendMessage("OnTriggerEnter2D", player.GetComponent<Collider2D>());
+            Assert.Same(go.GetComponent<SavePoint>(), SavePoint.current);
+            player.transform.position = new Vector3(-4f, -4f, 0f);
+            panel.isShow = true;
+            Get<UnityEngine.UI.Button>(panel, "m_RetryButton").onClick.Invoke();
+            Messenger.RemoveListener(StoryEvent.Event_Retry.ToString(), onRetry);
+
+            EngineHost.StepFrames(5);
+            Assert.Equal(1, retries);
+            Assert.Equal(SavePoint.current.GetRevivePos(), (Vector2)player.transform.position);
+            Assert.Equal(90f, player.transform.eulerAngles.z, 1);
+        }
+    
+
+        [Fact]
+        public void CameraFollowsThePrimaryPlayer()
+        {
+            StartStory();
+            var player = Player();
+            player.transform.position = new Vector3(3f, 2f, 0f);
+            PlayerManager.instance.primaryPlayer = player;
+            EngineHost.StepSeconds(2f);
+            Assert.True(Vector2.Distance(player.transform.position, GameCamera.instance.cameraPos) < 0.05f);
+            Assert.Equal(3f, GameCamera.instance.transform.position.x, 1);
+        }
+
+        [Fact]
+        public void ASkillOnItsKeyRunsForItsDurationAndRefusesASecondUseInCooldown()
+        {
+            StartStory();
+            var player = Player();
+            PlayerManager.instance.primaryPlayer = player;
+            player.skillManager.currentSkillType = SkillEnum.Accel_I;
+            EngineHost.Step();
+            var key = PlayerActionInputManager.instance.skillKey;
+
+            Press(key);
+            Assert.Equal(1.5f, player.basicRunSpeedRate, 3);
+            EngineHost.StepSeconds(1.2f);
+            Assert.Equal(1f, player.basicRunSpeedRate, 3);
+            Press(key);
+            Assert.Equal(1f, player.basicRunSpeedRate, 3);
+            EngineHost.StepSeconds(9f);
+            Press(key);
+            Assert.Equal(1.5f, player.basicRunSpeedRate, 3);
+        }
+    
+
+        [Fact]
+        public void RewardChoiceOffersThreeWeightedRewardsAndNoCasualOnesInAnElitePack()
+        {
+            StartStory();
+            PlayerAction.self = Player();
+            var manager = Dialog<RewardManager>(d =>
+            {
+                d.toggleGroup = Make("Rewards", typeof(IndexToggleGroup)).GetComponent<IndexToggleGroup>();
+                for (int i = 0; i < 3; i++)
+                {
+                    var item = Make("Reward" + i, typeof(IndexToggle), typeof(UnityEngine.UI.Text), typeof(RewardItem));
+                    Set(item.GetComponent<RewardItem>(), "m_DescLabel", item.GetComponent<UnityEngine.UI.Text>());
+                    item.transform.SetParent(d.toggleGroup.transform);
+                    item.SetActive(true);
+                }
+                d.toggleGroup.gameObject.SetActive(true);
+            });
+            MapPackInfo.CurrentMapPackInfo = new MapPackInfo { packType = MapPackType.Elite };
+            var items = manager.toggleGroup.GetComponentsInChildren<RewardItem>();
+            for (int n = 0; n < 20; n++)
+            {
+                manager.Show();
+                var chosen = System.Array.ConvertAll(items, r => r.rewardType);
+                Assert.Equal(3, new System.Collections.Generic.HashSet<RewardType>(chosen).Count);
+                Assert.DoesNotContain(RewardType.MultiSupplies, chosen);
+                Assert.DoesNotContain(RewardType.TeamRevive, chosen);
+                manager.Hide();
+            }
+            MapPackInfo.CurrentMapPackInfo = null;
+        }
+    
+
+        [Fact]
+        public void AnActionGroupPlaysATalkAndAWaitThenEnds()
+        {
+            StartStory();
+            Make("Actions", typeof(ActionGroupController), typeof(TalkMsgManager)).SetActive(true);
+            var countdown = Make("Countdown", typeof(UnityEngine.UI.Text), typeof(Countdown));
+            Set(countdown.GetComponent<Countdown>(), "m_TimerLabel", countdown.GetComponent<UnityEngine.UI.Text>());
+            countdown.SetActive(true);
+            var talk = Make("TalkMsgUI", typeof(CanvasGroup), typeof(TalkMsgUI)).GetComponent<TalkMsgUI>();
+            talk.talkerNameLabel = Make("Name", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            talk.talkTextLabel = Make("Text", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            talk.portraits = new TalkPortraitUIController[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var portrait = Make("Portrait" + i, typeof(TalkPortraitUIController)).GetComponent<TalkPortraitUIController>();
+                portrait.m_BorderAnimator = Make("ChatBorder", typeof(Animator)).GetComponent<Animator>();
+                portrait.m_BorderAnimator.transform.SetParent(portrait.transform);
+                Make("Noise", typeof(Animator), typeof(CanvasGroup)).transform.SetParent(portrait.m_BorderAnimator.transform);
+                portrait.m_CharacterAnimator = portrait.m_BorderAnimator.gameObject.GetComponent<Animator>();
+                foreach (var t in portrait.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
+                talk.portraits[i] = portrait;
+            }
+            talk.gameObject.SetActive(true);
+            EngineHost.Step();
+
+            var group = Make("Group", typeof(ActionGroup)).GetComponent<ActionGroup>();
+            group.gameObject.SetActive(true);
+            var say = new TalkAction();
+            say.SetModel(TalkMsgManager.instance.FindTalkModelById(2));
+            group.AddAction(say);
+            group.AddAction(new WaitAction { ActionLastTime = 0.5f });
+            ActionGroupController.instance.OnTriggerPlayOneAction(group);
+            EngineHost.Step();
+
+            Assert.True(talk.isShow && talk.isPlaying);
+            Assert.Equal(CharacterManager.instance.FindCharacterModelById(2).Name, talk.talkerNameLabel.text);
+            Assert.Same(say, group.CurrentAction);
+            EngineHost.StepSeconds(say.ActionLastTime + 0.1f);
+            Assert.False(talk.isShow);
+            Assert.IsType<WaitAction>(group.CurrentAction);
+            EngineHost.StepSeconds(0.6f);
+            Assert.True(group.IsAllOver);
+        }
+    
+
+        [Fact]
+        public void WindAndSnowActionsDriveTheWeather()
+        {
+            StartStory();
+            var weather = Make("Weather", typeof(WeatherManager), typeof(WindController), typeof(AreaEffector2D));
+            var snow = Make("Snow", typeof(ParticleSystem));
+            var zone = Make("WindZone", typeof(WindZone));
+            snow.transform.SetParent(weather.transform);
+            zone.transform.SetParent(weather.transform);
+            snow.SetActive(true);
+            zone.SetActive(true);
+            Set(weather.GetComponent<WeatherManager>(), "m_SnowPS", snow.GetComponent<ParticleSystem>());
+            weather.GetComponent<WindController>().WindPowerEffector = weather.GetComponent<AreaEffector2D>();
+            weather.SetActive(true);
+
+            new SetWindAction { WindPower = 0.5f, WindAngle = 90f }.StartAction();
+            new SetSnowAction { snowPower = 80 }.StartAction();
+            EngineHost.Step();
+
+            Assert.Equal(0.5f, zone.GetComponent<WindZone>().windMain);
+            Assert.Equal(90f, weather.GetComponent<AreaEffector2D>().forceAngle);
+            Assert.Equal(5000f, snow.GetComponent<ParticleSystem>().emission.rateOverTime.constant);
+        }
+    
+
+        static Boss_BCU Bcu(Boss_BCU.BCU_TYPE type)
+        {
+            var go = Make("Boss_BCU", typeof(Animator), typeof(SpriteRenderer), typeof(EdgeHelper), typeof(Boss_BCU));
+            var area = Make("Area", typeof(BoxCollider2D), typeof(CollisionChecker2D));
+            var bar = Make("Progress", typeof(UnityEngine.UI.Slider));
+            area.transform.SetParent(go.transform);
+            bar.transform.SetParent(go.transform);
+            area.SetActive(true);
+            bar.SetActive(true);
+            var bcu = go.GetComponent<Boss_BCU>();
+            bcu.BcuType = type;
+            Set(bcu, "m_CC2D", area.GetComponent<CollisionChecker2D>());
+            Set(bcu, "m_Progressbar", bar.GetComponent<UnityEngine.UI.Slider>());
+            go.SetActive(true);
+            return bcu;
+        }
+
+        [Fact]
+        public void TheBossCoreDiesOnlyWhenTheCenterUnitFallsAfterTheFourCorners()
+        {
+            StartStory();
+            var ccu = Make("Boss_CCU", typeof(Animator), typeof(Boss_CCU)).GetComponent<Boss_CCU>();
+            ccu.gameObject.SetActive(true);
+            ccu.Run();
+            var boss = Make("BossRobot", typeof(Rigidbody2D), typeof(Animator), typeof(BossRobot)).GetComponent<BossRobot>();
+            boss.cc2D = Make("Body", typeof(BoxCollider2D), typeof(CollisionChecker2D)).GetComponent<CollisionChecker2D>();
+            boss.watchLineRenderer = Make("Watch", typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
+            boss.gameObject.SetActive(true);
+            var player = Player();
+            PlayerManager.instance.primaryPlayer = player;
+            var destroyed = new System.Collections.Generic.List<Boss_BCU.BCU_TYPE>();
+            Messenger.AddListener<Boss_BCU.BCU_TYPE>("StoryMode_BCU_Destroyed", destroyed.Add);
+            var center = Bcu(Boss_BCU.BCU_TYPE.Center);
+
+            player.Invoke("AbyssDetect", 0.3f);
+            Get<CollisionChecker2D>(center, "m_CC2D").SendMessage("OnTriggerEnter2D", player.transform.Find("Head").GetComponent<Collider2D>());
+            Assert.False(player.IsInvoking("AbyssDetect"));
+            Assert.Same(center.transform, player.transform.parent);
+            center.OnPlayerInteractiveWork(null);
+            EngineHost.StepSeconds(2.2f);
+            Assert.Empty(destroyed);
+            for (var type = Boss_BCU.BCU_TYPE.LeftUpper; type <= Boss_BCU.BCU_TYPE.RightBottom; type++)
+            {
+                Bcu(type).OnPlayerInteractiveWork(null);
+                EngineHost.StepSeconds(2.2f);
+            }
+            Assert.False(ccu.hasDestroyed || boss.hasDestroyed);
+            center.OnPlayerInteractiveWork(null);
+            EngineHost.StepSeconds(2.2f);
+
+            Assert.True(ccu.hasDestroyed && boss.hasDestroyed);
+            Assert.Equal(Boss_BCU.BCU_TYPE.Center, destroyed[destroyed.Count - 1]);
+            Assert.Equal(5, destroyed.Count);
+        }
+    
+
+        [Fact]
+        public void DrivingIntoAnIceWallKillsTheCarAndShowsTheGameOverPanel()
+        {
+            StartStory();
+            GameOver();
+            Make("TalkMsgUI", typeof(CanvasGroup), typeof(TalkMsgUI)).SetActive(true);
+            Make("Actions", typeof(ActionGroupController)).SetActive(true);
+            var player = Player(true);
+            PlayerManager.instance.primaryPlayer = player;
+            EngineHost.StepFrames(2);
+            var wall = Make("Terrain", typeof(BoxCollider2D), typeof(TerrainGrid));
+            wall.layer = LayerMask.NameToLayer("TerrainLayer");
+            var grid = wall.GetComponent<TerrainGrid>();
+            Set(grid, "m_SubGridGroup", wall.transform);
+            Set(grid, "m_BoxCollider", wall.GetComponent<BoxCollider2D>());
+            Set(grid, "m_ExBoxCollider", wall.GetComponent<BoxCollider2D>());
+            wall.SetActive(true);
+            grid.effect = TerrainEffect.Mortal;
+
+            Get<CollisionChecker2D>(player, "m_DeadEffectsInteractiveArea").gameObject.SendMessage("OnTriggerStay2D", wall.GetComponent<Collider2D>());
+
+            Assert.True(player.isDead);
+            Assert.Equal(CauseOfDeath.IceWall, player.codRecorder);
+            Assert.False(player.canControl);
+            Assert.True(GameOverPanel.instance.isShow);
+        }
+    
+
+        [Fact]
+        public void AMoveOrderAnswersTheConfiguredMouseButtonOnly()
+        {
+            StartStory();
+            var input = PlayerActionInputManager.instance;
+            input.movementButton = (int)MouseButton.MouseRight;
+            EngineHost.SetMouseButton(0, true);
+            Assert.False(input.IsInputMoveOrder());
+            EngineHost.SetMouseButton(1, true);
+            Assert.True(input.IsInputMoveOrder());
+        }
+    
+
+        /// <summary>Builds a prefab kept as an asset, as the engine holds one a field points at.</summary>
+        static GameObject Prefab(string name, params System.Type[] components)
+        {
+            var go = Make(name, components);
+            EngineHost.RegisterPrefab("Prefabs/Story/" + name, go);
+            return go;
+        }
+
+        [Fact]
+        public void ClearingAChapterUnlocksTheNextOneFromTheStoryPackAndLoadsIt()
+        {
+            StartStory();
+            Make("UserInfoManager", typeof(UserInfoManager)).SetActive(true);
+            var level = Prefab("LevelItem", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Toggle), typeof(LevelItem));
+            foreach (var image in new[] { "m_HighlightedImage", "m_LockImage", "m_LockImageHighlighted" })
+            {
+                var child = Make(image, typeof(UnityEngine.UI.Image));
+                child.transform.SetParent(level.transform);
+                child.SetActive(true);
+                Set(level.GetComponent<LevelItem>(), image, child.GetComponent<UnityEngine.UI.Image>());
+            }
+            var go = Make("StoryMapManager", typeof(CanvasGroup), typeof(UnityEngine.UI.ToggleGroup), typeof(StoryMapManager));
+            var manager = go.GetComponent<StoryMapManager>();
+            manager.chapterItemPrefab = Prefab("ChapterItem", typeof(CanvasGroup), typeof(ChapterItem));
+            manager.levelItemPrefab = level;
+            var selector = Make("Chapters", typeof(ChapterItemSelector));
+            foreach (var (field, type) in new[] { ("m_LeftButton", typeof(UnityEngine.UI.Button)), ("m_RightButton", typeof(UnityEngine.UI.Button)), ("m_ChapterTitleLabel", typeof(UnityEngine.UI.Text)) })
+                Set(selector.GetComponent<ChapterItemSelector>(), field, Make(field, type).GetComponent(type));
+            selector.SetActive(true);
+            Set(manager, "m_ChapterSelector", selector.GetComponent<ChapterItemSelector>());
+            Set(manager, "m_SelectLevelButton", Make("Select", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
+            Set(manager, "m_GamingUI", Make("GamingUI", typeof(CanvasGroup)));
+            Set(manager, "m_ScreenShotImage", Make("Shot", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+            Set(manager, "m_NoSignalText", Make("NoSignal"));
+            go.SetActive(true);
+            var clear = Make("ClearPanel", typeof(Animator), typeof(ClearPanel));
+            Set(clear.GetComponent<ClearPanel>(), "m_NextLevelButton", Make("Next", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
+            clear.SetActive(true);
+            EngineHost.StepFrames(2);
+
+            Assert.Equal(2, manager.chapterItems.Count);
+            Assert.Equal("Chapter2", manager.chapterItems[1].model.mapName);
+            Assert.False(manager.levelItems[0, 0].model.isLocked);
+            Assert.True(manager.levelItems[1, 0].model.isLocked);
+            Assert.Same(manager.levelItems[0, 0], manager.currentLevelItem);
+
+            clear.GetComponent<ClearPanel>().Show();
+            EngineHost.StepFrames(3);
+            Get<UnityEngine.UI.Button>(clear.GetComponent<ClearPanel>(), "m_NextLevelButton").onClick.Invoke();
+
+            Assert.Same(manager.chapterItems[1], manager.currentChapterItem);
+            Assert.Equal(1, SaveManager.instance.currentSave.lastPlayedLevelInfo.chapterID);
+            var saved = new SaveModel();
+            saved.Load();
+            Assert.False(saved.levelInfos.Find(l => l.chapterID == 1 && l.ID == 0).isLocked);
+            Assert.True(saved.levelInfos.Find(l => l.chapterID == 1 && l.ID == 1).isLocked);
+        }
+    
+
+        [Fact]
+        public void CarsUnlockByCollectionsFromTheTableAndTheChosenCarReplacesThePlayer()
+        {
+            StartStory();
+            for (int i = 0; i < 3; i++) PlayerPrefs.SetInt("Car" + i, 1);
+            Make("AdManager", typeof(AdManager)).SetActive(true);
+            CollectionManager.instance.AllCollectionModels[0].CollectionState = CollectionState.NewGet;
+            CollectionManager.instance.AllCollectionModels[1].CollectionState = CollectionState.NewGet;
+            var self = Player();
+            PlayerManager.instance.primaryPlayer = self;
+            var item = Prefab("CarItem", typeof(UnityEngine.UI.Toggle), typeof(CarItem));
+            var car = item.GetComponent<CarItem>();
+            car.toggle = item.GetComponent<UnityEngine.UI.Toggle>();
+            car.image = Make("Image", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            car.toggle.targetGraphic = car.image;
+            car.skillDesc = Make("Desc", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            car.newText = Make("New");
+            car.animationPlayer = Make("Animation", typeof(UnityEngine.UI.Image), typeof(Play2DAnimation)).GetComponent<Play2DAnimation>();
+            foreach (var part in new Component[] { car.image, car.skillDesc, car.newText.transform, car.animationPlayer })
+            {
+                part.transform.SetParent(item.transform);
+                part.gameObject.SetActive(true);
+            }
+            var buy = Prefab("BuyItem", typeof(UnityEngine.UI.Button), typeof(BuyItem)).GetComponent<BuyItem>();
+            buy.priceLabel = Make("Price", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+            buy.countLabel = buy.priceLabel;
+            buy.adIcon = Make("Ad");
+            var panel = Dialog<CarUnlockPanel>(d =>
+            {
+                d.carPrefabs = new GameObject[3];
+                for (int i = 0; i < 3; i++) EngineHost.RegisterPrefab("Prefabs/Story/Car" + i, (d.carPrefabs[i] = Car("Car" + i).gameObject));
+                d.carItemPrefab = item;
+                d.buyItemPrefab = buy.gameObject;
+                d.getRepairTicketButton = Make("Ticket", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>();
+                d.getRepairTicketCDLabel = Make("TicketCD", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+                foreach (var field in new[] { "m_Content", "m_BuyItemContainer" })
+                {
+                    var content = Make(field);
+                    content.transform.SetParent(d.window);
+                    content.SetActive(true);
+                    Set(d, field, content.transform);
+                }
+            }, ("m_ToggleGroup", typeof(UnityEngine.UI.ToggleGroup)), ("m_SelectButton", typeof(UnityEngine.UI.Button)),
+                ("m_RepairTicketLabel", typeof(UnityEngine.UI.Text)));
+            var items = Get<System.Collections.Generic.List<CarItem>>(panel, "m_CarItems");
+
+            Assert.Equal(3, items.Count);
+            Assert.Equal(2, items[2].unlockCollectionCount);
+            Assert.True(items[2].needWatchAd);
+            Assert.True(items[1].isLocked);
+            Assert.False(items[2].isLocked);
+            panel.Show();
+            items[2].toggle.isOn = true;
+            Get<UnityEngine.UI.Button>(panel, "m_SelectButton").onClick.Invoke();
+            EngineHost.Step();
+
+            Assert.NotSame(self, PlayerAction.self);
+            Assert.Equal(2, PlayerAction.self.characterType);
+            Assert.Equal(2, SaveManager.instance.currentSave.currentSelectPlayerIndex);
+        }
+    
+
+        [Fact]
+        public void LoadingAStoryMapClearsTheNpc()
+        {
+            StartStory();
+            Make("Npcs", typeof(ActionGroupController), typeof(NpcController)).SetActive(true);
+            var npc = Player();
+            npc.masterType = MasterType.Npc;
+            NpcController.instance.CurrentNpc = npc;
+
+            Messenger.Broadcast<bool>("StoryMode_LoadMapCompleted", false);
+            EngineHost.Step();
+
+            Assert.Null(NpcController.instance.CurrentNpc);
+            Assert.True(npc == null);
+        }
+    }
+}
