@@ -15,56 +15,12 @@ using System.Threading.Tasks;
 
 namespace CAcid.Servers
 {
-    public class RelayServer
+    public class RelayServer : UdpService
     {
-        private UdpClient m_Socket;
         private readonly Dictionary<IPEndPoint, List<IPEndPoint>> m_Rooms = new Dictionary<IPEndPoint, List<IPEndPoint>>();
         private readonly Dictionary<IPEndPoint, IPEndPoint> m_HostOfClient = new Dictionary<IPEndPoint, IPEndPoint>();
 
-        public int Port { get; private set; }
-
-        public void Start(IPAddress address, int port)
-        {
-            m_Socket = new UdpClient(new IPEndPoint(address, port));
-            Port = ((IPEndPoint)m_Socket.Client.LocalEndPoint).Port;
-            _ = ReceiveLoop();
-        }
-
-        public void Stop()
-        {
-            m_Socket.Close();
-        }
-
-        private async Task ReceiveLoop()
-        {
-            while (true)
-            {
-                UdpReceiveResult result;
-                try
-                {
-                    result = await m_Socket.ReceiveAsync();
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    //上一次发送的目标已关闭（ICMP不可达），继续接收
-                    continue;
-                }
-                try
-                {
-                    Handle(result.Buffer, result.RemoteEndPoint);
-                }
-                catch (Exception)
-                {
-                    //格式错误的数据报，忽略
-                }
-            }
-        }
-
-        private void Handle(byte[] datagram, IPEndPoint sender)
+        protected override void Handle(byte[] datagram, IPEndPoint sender)
         {
             var reader = new BinaryReader(new MemoryStream(datagram));
             ushort opcode = datagram.Length >= 2 ? reader.ReadUInt16() : (ushort)0;

@@ -1,6 +1,7 @@
 // Stand-in of the game's servers: starts and stops every service in this process (the console program and tests).
 // Plain replacement so the game's code runs here.
 using System;
+using System.Net;
 
 namespace CAcid.Servers
 {
@@ -31,7 +32,7 @@ namespace CAcid.Servers
             host.Relay = new RelayServer();
             host.Relay.Start(settings.RelayAddress, settings.Relay);
             host.Stun = new StunServer();
-            host.Stun.Start(settings.Stun);
+            host.Stun.Start(IPAddress.Loopback, settings.Stun);
             return host;
         }
 

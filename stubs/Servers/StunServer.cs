@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace CAcid.Servers
 {
-    public class StunServer
+    public class StunServer : UdpService
     {
         private const ushort BINDING_REQUEST = 0x0001;
         private const ushort BINDING_RESPONSE = 0x0101;
@@ -20,50 +20,12 @@ namespace CAcid.Servers
         private const ushort XOR_MAPPED_ADDRESS = 0x0020;
         private const uint MAGIC_COOKIE = 0x2112A442;
 
-        private UdpClient m_Socket;
-
-        public int Port { get; private set; }
-
-        public void Start(int port)
+        protected override void Handle(byte[] datagram, IPEndPoint sender)
         {
-            m_Socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
-            Port = ((IPEndPoint)m_Socket.Client.LocalEndPoint).Port;
-            _ = ReceiveLoop();
-        }
-
-        public void Stop()
-        {
-            m_Socket.Close();
-        }
-
-        private async Task ReceiveLoop()
-        {
-            while (true)
+            byte[] response = Answer(datagram, sender);
+            if (response != null)
             {
-                UdpReceiveResult result;
-                try
-                {
-                    result = await m_Socket.ReceiveAsync();
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    continue;
-                }
-                byte[] response = Answer(result.Buffer, result.RemoteEndPoint);
-                if (response != null)
-                {
-                    try
-                    {
-                        m_Socket.Send(response, response.Length, result.RemoteEndPoint);
-                    }
-                    catch (SocketException)
-                    {
-                    }
-                }
+                m_Socket.Send(response, response.Length, sender);
             }
         }
 
