@@ -1,6 +1,8 @@
 // The start's scene data: builds, as the engine would load them, the objects of the first scene
 // (GlobalObjectsController with its global objects prefab, and the home page). Scenes and prefabs
 // are engine data, so they are made here in code and registered with the engine stand-in.
+using System;
+using System.Reflection;
 using Assets.Scripts.Console;
 using Assets.Scripts.Framework;
 using PathologicalGames;
@@ -55,6 +57,10 @@ namespace CAcid.Example
             tip.AddComponent<TipDisplay>().tipLabel = Label("TipLabel", tip.transform);
 
             Node("L10NManager", root.transform).AddComponent<L10NManager>().defaultFont = new Font("Arial");
+            BuildSettingsPanel(canvas.transform);
+            var fps = Label("FPSDisplay", canvas.transform);
+            fps.raycastTarget = false;
+            fps.gameObject.AddComponent<FPSDisplay>();
 
             var repertory = Node("PrefabRepertory", root.transform).AddComponent<PrefabRepertory>();
             repertory.globalUIRoot = Ui("GlobalUIRoot", canvas.transform).transform;
@@ -111,12 +117,36 @@ namespace CAcid.Example
         static GameObject InputFieldPrefab(string name, bool titled)
         {
             var root = Prefab(name);
-            root.AddComponent<InputField>();
+            root.AddComponent<InputField>().placeholder = Label("Placeholder", root.transform);
             if (titled)
             {
                 Label("TitleLabel", root.transform);
             }
             return Register(root);
+        }
+
+        // The settings panel: every control it names, each with its name and value labels. Its Start
+        // applies the saved settings (language, volumes, keys) at launch.
+        static void BuildSettingsPanel(Transform parent)
+        {
+            var panel = Ui("SettingsPanel", parent).AddComponent<SettingsPanel>();
+            Component Add(Type type, string name)
+            {
+                var go = Ui(name, panel.transform);
+                Label("NameLabel", go.transform).raycastTarget = false;
+                Label("ValueLabel", go.transform).raycastTarget = false;
+                return go.AddComponent(type);
+            }
+            panel.background = (CanvasGroup)Add(typeof(CanvasGroup), "Background");
+            panel.background.gameObject.AddComponent<Image>();
+            panel.window = Add(typeof(CanvasGroup), "Window").transform;
+            foreach (var field in typeof(SettingsPanel).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                var control = Add(field.FieldType, field.Name);
+                field.SetValue(panel, control);
+                if (control is Slider slider) slider.maxValue = 100;
+                if (control is Dropdown dropdown) dropdown.captionText = control.transform.Find("ValueLabel").GetComponent<Text>();
+            }
         }
 
         static FullScreenMask Mask(Transform parent)

@@ -143,8 +143,6 @@ namespace CAcid.Tests
             Node("NameLabel", rep.customSlider.transform, typeof(Text));
             Node("ValueLabel", rep.customSlider.transform, typeof(Text));
             rep.customSlider.AddComponent<CustomSlider>();
-            var field = rep.inputFieldPrefab.GetComponent<InputField>();
-            field.placeholder = Node("Placeholder", field.transform, typeof(Text)).GetComponent<Text>();
 
             Node("DebugPanel", ui.transform, typeof(RectTransform), typeof(DebugPanel));
             var selector = Node("CharacterSelector", ui.transform, typeof(RectTransform)).AddComponent<CharacterSelector>();

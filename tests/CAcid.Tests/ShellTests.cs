@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Assets.Scripts.Console;
 using Assets.Scripts.Framework;
 using Steamworks;
@@ -32,6 +31,9 @@ namespace CAcid.Tests
             Assert.Equal(PublishMode.Release, GameConfig.publishMode);
             Assert.Equal(LogType.Error, Debug.unityLogger.filterLogType);
             Assert.NotNull(SqliteConnector.DBGameConfig);
+            Assert.Equal(GameSettingsInfo.Current.language, L10NManager.instance.currentLanguage);
+            Assert.Equal(GameSettingsInfo.Current.BGMVolume, AudioManager.instance.BGMVolume);
+            Assert.NotEqual(0, AudioManager.instance.BGMVolume);
 
             Application.Quit();
             Assert.False(EngineHost.QuitRequested);
@@ -83,8 +85,7 @@ namespace CAcid.Tests
         public void SettingsPanelAppliesAndSavesTheSettingsAndRebindsAKey()
         {
             Game.Start();
-            var panel = SettingsPanelInScene();
-            EngineHost.Step();
+            var panel = SettingsPanel.instance;
             panel.Show();
 
             panel.mainVolumeSlider.value = 37;
@@ -110,8 +111,7 @@ namespace CAcid.Tests
         public void ResetSettingsRestoresTheDefaultsAlsoAfterAResetSettingWasEdited()
         {
             Game.Start();
-            var panel = SettingsPanelInScene();
-            EngineHost.Step();
+            var panel = SettingsPanel.instance;
             void Reset()
             {
                 panel.ResetSettings();
@@ -188,6 +188,8 @@ namespace CAcid.Tests
             Assert.True(console.isVisible);
             Assert.Equal("targetFrame------>120", console.messages[^1]);
             Assert.Equal(120, Application.targetFrameRate);
+            TypeKeys("togglefpsdisplay\n");
+            Assert.Equal("FPS show------>True", console.messages[^1]);
             Debug.LogError("hidden");
             GameFramework.instance.logToView = true;
             Debug.LogError("shown");
@@ -338,36 +340,6 @@ namespace CAcid.Tests
                 EngineHost.SetKey(key, false);
             }
             EngineHost.Step();
-        }
-
-        // The settings panel as its scene holds it: every control it names, each with name and value labels.
-        static SettingsPanel SettingsPanelInScene()
-        {
-            var root = new GameObject("SettingsPanel", typeof(RectTransform));
-            root.SetActive(false);
-            var panel = root.AddComponent<SettingsPanel>();
-            Component Add(Type type, string name)
-            {
-                var go = new GameObject(name, typeof(RectTransform));
-                go.transform.SetParent(root.transform, false);
-                foreach (var label in new[] { "NameLabel", "ValueLabel" })
-                {
-                    new GameObject(label, typeof(RectTransform), typeof(Text)).transform.SetParent(go.transform, false);
-                }
-                return go.AddComponent(type);
-            }
-            panel.background = (CanvasGroup)Add(typeof(CanvasGroup), "Background");
-            panel.background.gameObject.AddComponent<Image>();
-            panel.window = Add(typeof(CanvasGroup), "Window").transform;
-            foreach (var field in typeof(SettingsPanel).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-            {
-                var control = Add(field.FieldType, field.Name);
-                field.SetValue(panel, control);
-                if (control is Slider slider) slider.maxValue = 100;
-                if (control is Dropdown dropdown) dropdown.captionText = control.transform.Find("ValueLabel").GetComponent<Text>();
-            }
-            root.SetActive(true);
-            return panel;
         }
     }
 }
