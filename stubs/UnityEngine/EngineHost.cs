@@ -83,6 +83,8 @@ namespace UnityEngine
         }
         public static void SetMouseButton(int button, bool down) { SetKey(KeyCode.Mouse0 + button, down); }
         public static Vector3 mousePosition { get { return Input.mouse; } set { Input.mouse = value; } }
+        // The wheel's move ("Mouse ScrollWheel" axis) for the next frame only.
+        public static float mouseScrollWheel { get { return Input.wheel; } set { Input.wheel = value; } }
 
         // True once Application.Quit went through (no behaviour cancelled it).
         public static bool QuitRequested { get { return Application.quitRequested; } }

@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: Input. The state is set by the host (EngineHost.SetKey, SetMouseButton, mousePosition); a key's down/up edge lasts one frame. Plain replacement so the game's code runs here.
+// Stand-in of the Unity engine: Input. The state is set by the host (EngineHost.SetKey, SetMouseButton, mousePosition, mouseScrollWheel); a key's down/up edge and a wheel move last one frame. Plain replacement so the game's code runs here.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         internal static Vector3 mouse, lastMouse;
+        internal static float wheel;
         internal static string typed = "";
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
@@ -22,7 +23,7 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 
-        // Axes from the keys held (no smoothing); mouse axes from the pointer's move this frame.
+        // Axes from the keys held (no smoothing); mouse axes from the pointer's move this frame, the wheel as the host set it.
         public static float GetAxis(string axisName)
         {
             switch (axisName)
@@ -31,7 +32,7 @@ namespace UnityEngine
                 case "Vertical": return (Held(KeyCode.W, KeyCode.UpArrow) ? 1f : 0f) - (Held(KeyCode.S, KeyCode.DownArrow) ? 1f : 0f);
                 case "Mouse X": return (mouse.x - lastMouse.x) * 0.1f;
                 case "Mouse Y": return (mouse.y - lastMouse.y) * 0.1f;
-                case "Mouse ScrollWheel": return 0f;
+                case "Mouse ScrollWheel": return wheel;
                 default: throw new System.ArgumentException("Input Axis " + axisName + " is not setup.");
             }
         }
@@ -43,6 +44,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             lastMouse = mouse;
+            wheel = 0f;
         }
 
         internal static void EndFrame()
@@ -50,6 +52,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             lastMouse = mouse;
+            wheel = 0f;
             typed = "";
         }
     }

@@ -234,6 +234,11 @@ namespace CAcid.Tests
             EngineHost.StepSeconds(2f);
             Assert.True(Vector2.Distance(player.transform.position, GameCamera.instance.cameraPos) < 0.05f);
             Assert.Equal(3f, GameCamera.instance.transform.position.x, 1);
+
+            GameCamera.instance.canZoom = true;
+            EngineHost.mouseScrollWheel = -1f;
+            EngineHost.StepFrames(2);
+            Assert.Equal(2.5f + GameCamera.instance.mouseWheelSpeed, Camera.main.orthographicSize);
         }
 
         [Fact]
