@@ -19,4 +19,30 @@ public class MenuBarController : MonoBehaviour
     {
         mapGridSizeLabel.text = size.width + " x " + size.height;
     }
+
+    // Entry points for the menu's buttons (a button passes no parameter or an int); each hands on to the editor.
+    public void SetCurrentLayer(int layer)
+    {
+        MapCreater.instance.currentLayer = (MapLayer)layer;
+    }
+
+    public void SetComponentEditMode(int mode)
+    {
+        ComponentPicker.instance.editMode = (ComponentEditMode)mode;
+    }
+
+    public void SetTerrainFillMode(int mode)
+    {
+        TerrainPicker.instance.fillMode = (TerrainFillMode)mode;
+    }
+
+    public void RunMap()
+    {
+        MapCreater.instance.Run();
+    }
+
+    public void StopMap()
+    {
+        MapCreater.instance.Stop();
+    }
 }

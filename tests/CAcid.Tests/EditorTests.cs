@@ -227,7 +227,7 @@ namespace CAcid.Tests
 
         static ComponentBase Place(MapCreater map, string name, Vector3 screen)
         {
-            map.currentLayer = MapLayer.ComponentLayer;
+            MenuBarController.instance.SetCurrentLayer((int)MapLayer.ComponentLayer);
             int index = ComponentPicker.instance.allComponentInfos.FindIndex(i => i.componentPrefab.name == name);
             ComponentPicker.instance.GetComponentsInChildren<Toggle>(true)[index].isOn = true;
             Click(screen);
@@ -284,7 +284,7 @@ namespace CAcid.Tests
 
         static TerrainGrid Paint(MapCreater map, int terrain, int x, int y)
         {
-            map.currentLayer = MapLayer.TerrainLayer;
+            MenuBarController.instance.SetCurrentLayer((int)MapLayer.TerrainLayer);
             TerrainPicker.instance.GetComponentsInChildren<Toggle>(true)[terrain].isOn = true;
             Click(ScreenOf(map.allTerrainGrids[x, y]));
             return map.allTerrainGrids[x, y];
@@ -302,6 +302,10 @@ namespace CAcid.Tests
             Paint(map, 2, 3, 3);
             Assert.Equal(2, map.allTerrainGrids_1[3, 3].terrainIndex);
             Assert.Equal(0, map.allTerrainGrids[3, 3].terrainIndex);
+
+            MenuBarController.instance.SetTerrainFillMode((int)TerrainFillMode.FloodFill);
+            Paint(map, 1, 4, 1);
+            Assert.Equal(16, map.allTerrainGrids.Cast<TerrainGrid>().Count(g => g.terrainIndex == 1)); // all inside the edge
         }
 
         [Fact]
@@ -380,7 +384,7 @@ namespace CAcid.Tests
             var map = Editor();
             var sign = Place(map, "RoadSign", new Vector3(400, 300));
             var placedAt = sign.transform.position;
-            map.Run();
+            MenuBarController.instance.RunMap();
             EngineHost.StepFrames(2);
             Assert.True(map.isRun && sign.isRun);
             Assert.True(CharacterSelector.instance.isShow);
@@ -388,7 +392,7 @@ namespace CAcid.Tests
             Assert.True(sign.transform.Find("RuntimeCollider").GetComponent<Collider2D>().enabled);
 
             sign.transform.position += Vector3.right;
-            map.Stop();
+            MenuBarController.instance.StopMap();
             EngineHost.StepSeconds(1);
             Assert.False(map.isRun || sign.isRun);
             Assert.Equal(placedAt, sign.transform.position);
@@ -589,7 +593,7 @@ namespace CAcid.Tests
             var map = Editor();
             var signs = new[] { Place(map, "RoadSign", new Vector3(300, 300)), Place(map, "RoadSign", new Vector3(400, 350)) };
             var before = signs.Select(c => c.transform.position).ToArray();
-            ComponentPicker.instance.editMode = ComponentEditMode.MultipleTranslate;
+            MenuBarController.instance.SetComponentEditMode((int)ComponentEditMode.MultipleTranslate);
             EngineHost.mousePosition = new Vector3(250, 250);
             EngineHost.SetMouseButton(0, true);
             EngineHost.Step();
