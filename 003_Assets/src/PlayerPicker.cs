@@ -35,6 +35,13 @@ public class PlayerPicker : MonoBehaviour {
         defaultPositionOffset = InteractiveIcon.transform.localPosition;
     }
 
+    private void Update() {
+        if (pickCollider == null || interactiveTarget == null) return;
+        FixPosition();
+        if (CanUsePick && PlayerActionInputManager.instance.IsInputInteractive())
+            CurrentInteractiveTarget.OnPlayerInteractiveWork(this);
+    }
+
     private bool CheckColliderCondition(Collider2D other) {
         if (other.gameObject.layer != LayerMask.NameToLayer("ComponentLayer")) return false;
         if (other.GetComponent<ComponentBase>() == null) return false;

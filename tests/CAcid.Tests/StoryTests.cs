@@ -388,8 +388,22 @@ namespace CAcid.Tests
             boss.cc2D = Make("Body", typeof(BoxCollider2D), typeof(CollisionChecker2D)).GetComponent<CollisionChecker2D>();
             boss.watchLineRenderer = Make("Watch", typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
             boss.gameObject.SetActive(true);
-            var player = Player();
+            var player = Car("Player");
+            var picker = player.gameObject.AddComponent<PlayerPicker>();
+            picker.InteractiveIcon = Make("InteractiveIcon").transform;
+            foreach (var part in new[] { picker.InteractiveIcon.gameObject, Make("Helper_PickedRange", typeof(CircleCollider2D), typeof(CollisionChecker2D)) })
+            {
+                part.transform.SetParent(player.transform);
+                part.SetActive(true);
+            }
+            player.gameObject.SetActive(true);
             PlayerManager.instance.primaryPlayer = player;
+            void Interact(Boss_BCU bcu)
+            {
+                bcu.SendMessage("OnTriggerStay2D", player.GetComponent<Collider2D>());
+                Press(PlayerActionInputManager.instance.interactiveKey);
+                EngineHost.StepSeconds(2.2f);
+            }
             var destroyed = new System.Collections.Generic.List<Boss_BCU.BCU_TYPE>();
             Messenger.AddListener<Boss_BCU.BCU_TYPE>("StoryMode_BCU_Destroyed", destroyed.Add);
             var center = Bcu(Boss_BCU.BCU_TYPE.Center);
@@ -398,17 +412,11 @@ namespace CAcid.Tests
             Get<CollisionChecker2D>(center, "m_CC2D").SendMessage("OnTriggerEnter2D", player.transform.Find("Head").GetComponent<Collider2D>());
             Assert.False(player.IsInvoking("AbyssDetect"));
             Assert.Same(center.transform, player.transform.parent);
-            center.OnPlayerInteractiveWork(null);
-            EngineHost.StepSeconds(2.2f);
+            Interact(center);
             Assert.Empty(destroyed);
-            for (var type = Boss_BCU.BCU_TYPE.LeftUpper; type <= Boss_BCU.BCU_TYPE.RightBottom; type++)
-            {
-                Bcu(type).OnPlayerInteractiveWork(null);
-                EngineHost.StepSeconds(2.2f);
-            }
+            for (var type = Boss_BCU.BCU_TYPE.LeftUpper; type <= Boss_BCU.BCU_TYPE.RightBottom; type++) Interact(Bcu(type));
             Assert.False(ccu.hasDestroyed || boss.hasDestroyed);
-            center.OnPlayerInteractiveWork(null);
-            EngineHost.StepSeconds(2.2f);
+            Interact(center);
 
             Assert.True(ccu.hasDestroyed && boss.hasDestroyed);
             Assert.Equal(Boss_BCU.BCU_TYPE.Center, destroyed[destroyed.Count - 1]);
