@@ -58,12 +58,12 @@ public class GameOverPanel : FullScreenDialogBase
         m_CsvReader = new CsvStreamReader(Application.streamingAssetsPath + "/Text/deadDialog.csv", Encoding.UTF8);
 
         var causeOfDeathNames = System.Enum.GetNames(typeof(CauseOfDeath));
-        var dialogCount = m_CsvReader.RowCount - 1;
+        var dialogCount = m_CsvReader.RowCount;
         for (int i = 0; i < causeOfDeathNames.Length; i++)
         {
             m_DeadDialogs.Add(new List<string>());
         }
-        // Reads rows 2 through RowCount-1, skipping row 1; column 2 is a cause number starting at
+        // Reads rows 2 through RowCount, skipping row 1; column 2 is a cause number starting at
         // 1, and column 3 is the text key. A non-numeric or out-of-range cause number throws here.
         for (int i = 2; i <= dialogCount; i++)
         {

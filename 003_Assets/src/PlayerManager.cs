@@ -344,6 +344,11 @@ public class PlayerManager : MonoBehaviour
 
 
     private bool canSwitchPlayer = true;
+
+    void Update()
+    {
+        if (PlayerActionInputManager.instance.IsInputChangeControlCharacter()) SwitchPlayer();
+    }
     
     /// <summary>
     /// 按了第二个玩家快捷键后的逻辑

@@ -449,6 +449,34 @@ namespace CAcid.Tests
             Assert.Equal(CauseOfDeath.IceWall, player.codRecorder);
             Assert.False(player.canControl);
             Assert.True(GameOverPanel.instance.isShow);
+
+            // The switch key hands control to the second car, and a robot that kills it names its cause.
+            GameOverPanel.instance.Hide();
+            var manager = PlayerManager.instance;
+            manager.IconHelper = Make("Icons", typeof(PlayerStatusIconHelper)).GetComponent<PlayerStatusIconHelper>();
+            manager.IconHelper.frontItem = Make("Front", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.IconHelper.backItem = Make("Back", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.secondaryHeadIcon = Make("SecondHead", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            var second = Player(true);
+            manager.secondaryPlayer = second;
+            Press(PlayerActionInputManager.instance.switchPlayerKey);
+            Assert.Same(second, manager.primaryPlayer);
+            Assert.Same(player, manager.secondaryPlayer);
+
+            var fence = Make("FenceRobot", typeof(Animator), typeof(FenceRobot));
+            var laser = Make("Laser", typeof(BoxCollider2D));
+            laser.layer = LayerMask.NameToLayer("EffectsLayer");
+            foreach (var (field, part) in new[] { ("m_Another", Make("Another", typeof(Animator))), ("m_Laser", laser) })
+            {
+                part.transform.SetParent(fence.transform);
+                part.SetActive(true);
+                Set(fence.GetComponent<FenceRobot>(), field, part.transform);
+            }
+            fence.SetActive(true);
+            Get<CollisionChecker2D>(second, "m_DeadEffectsInteractiveArea").gameObject.SendMessage("OnTriggerStay2D", laser.GetComponent<Collider2D>());
+            EngineHost.StepSeconds(1.1f);
+            Assert.Equal("dead_dialog_12", GameOverPanel.instance.GetDeadDialogKeyRandom(second.codRecorder));
+            Assert.Equal(L10NManager.instance["dead_dialog_12"], Get<UnityEngine.UI.Text>(GameOverPanel.instance, "m_CODDescLabel").text);
         }
     
 
