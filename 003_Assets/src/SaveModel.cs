@@ -120,6 +120,7 @@ public class SaveModel {
         //保存地图管理机里面所有持久化组件的状态
         if (MapCreater.instance != null) {
             saveJsonData["SaveComponentsData"] = new JsonData();
+            saveJsonData["SaveComponentsData"].SetJsonType(JsonType.Array);
             int index = 0;
             foreach (var component in MapCreater.instance.allPlacedComponents) {
                 if (component.needSaveState) {

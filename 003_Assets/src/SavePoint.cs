@@ -111,7 +111,7 @@ public class SavePoint : ComponentBase
 
     private bool CheckCanSave()
     {
-        if (GameConfig.gameMode != GameMode.MapEditing)
+        if (GameConfig.gameMode != GameMode.StoryMode)
         {
             return false;
         }

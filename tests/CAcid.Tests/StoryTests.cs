@@ -206,6 +206,10 @@ namespace CAcid.Tests
             go.transform.position = new Vector3(5f, 3f, 0f);
             go.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
             go.SetActive(true);
+            LevelSelect();
+            Map().allPlacedComponents.Add(go.GetComponent<SavePoint>());
+            EngineHost.StepFrames(2);
+            go.GetComponent<SavePoint>().Run();
             int retries = 0;
             System.Action onRetry = () => retries++;
             Messenger.AddListener(StoryEvent.Event_Retry.ToString(), onRetry);
@@ -221,6 +225,10 @@ namespace CAcid.Tests
             Assert.Equal(1, retries);
             Assert.Equal(SavePoint.current.GetRevivePos(), (Vector2)player.transform.position);
             Assert.Equal(90f, player.transform.eulerAngles.z, 1);
+            Assert.True(go.GetComponent<SavePoint>().isInSaveCD);
+            var saved = new SaveModel();
+            saved.Load();
+            Assert.Contains(saved.levelInfos, l => l.chapterID == 0 && l.ID == 0 && !l.isLocked);
         }
     
 
@@ -501,10 +509,9 @@ namespace CAcid.Tests
             return go;
         }
 
-        [Fact]
-        public void ClearingAChapterUnlocksTheNextOneFromTheStoryPackAndLoadsIt()
+        /// <summary>The level select of the story scene: chapters and levels from the story pack.</summary>
+        static StoryMapManager LevelSelect()
         {
-            StartStory();
             Make("UserInfoManager", typeof(UserInfoManager)).SetActive(true);
             var level = Prefab("LevelItem", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Toggle), typeof(LevelItem));
             foreach (var image in new[] { "m_HighlightedImage", "m_LockImage", "m_LockImageHighlighted" })
@@ -528,6 +535,29 @@ namespace CAcid.Tests
             Set(manager, "m_ScreenShotImage", Make("Shot", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
             Set(manager, "m_NoSignalText", Make("NoSignal"));
             go.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>The story scene's map with its layers and border.</summary>
+        static MapCreater Map()
+        {
+            var map = Make("MapCreater", typeof(MapCreater));
+            var border = Make("MapBorder", typeof(BoxCollider2D));
+            foreach (var part in new[] { Make("ComponentLayer"), Make("HelperLayer"), border })
+            {
+                part.transform.SetParent(map.transform);
+                part.SetActive(true);
+            }
+            Set(map.GetComponent<MapCreater>(), "m_MapBorder", border);
+            map.SetActive(true);
+            return map.GetComponent<MapCreater>();
+        }
+
+        [Fact]
+        public void ClearingAChapterUnlocksTheNextOneFromTheStoryPackAndLoadsIt()
+        {
+            StartStory();
+            var manager = LevelSelect();
             var clear = Make("ClearPanel", typeof(Animator), typeof(ClearPanel));
             Set(clear.GetComponent<ClearPanel>(), "m_NextLevelButton", Make("Next", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
             clear.SetActive(true);
