@@ -565,6 +565,7 @@ public class PlayerAction : NetworkBehaviour {
             m_IsSucceed = value;
             this.R2D.simulated = !m_IsSucceed;
             if (m_IsSucceed) {
+                foreach (ComponentBase component in MapCreater.instance.allPlacedComponents) component.OnWinAnimationBegin();
                 if (GameConfig.gameMode == GameMode.MultiPlaying) {
 
                     if (isLocalPlayer) {

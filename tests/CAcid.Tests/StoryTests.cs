@@ -365,6 +365,15 @@ namespace CAcid.Tests
             Assert.Equal(0.5f, zone.GetComponent<WindZone>().windMain);
             Assert.Equal(90f, weather.GetComponent<AreaEffector2D>().forceAngle);
             Assert.Equal(5000f, snow.GetComponent<ParticleSystem>().emission.rateOverTime.constant);
+
+            // A placed adornment whose animator holds a Win trigger plays it when a car reaches the end.
+            var tree = Make("DeadTree", typeof(Animator), typeof(SpriteRenderer), typeof(DeadTree));
+            tree.GetComponent<DeadTree>().hasWinAnimation = true;
+            tree.GetComponent<Animator>().ResetTrigger("Win");
+            tree.SetActive(true);
+            Map().allPlacedComponents.Add(tree.GetComponent<DeadTree>());
+            Player().isSucceed = true;
+            Assert.True(tree.GetComponent<Animator>().GetBool("Win"));
         }
     
 
