@@ -206,6 +206,10 @@ namespace CAcid.Tests
             go.transform.position = new Vector3(5f, 3f, 0f);
             go.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
             go.SetActive(true);
+            LevelSelect();
+            Map().allPlacedComponents.Add(go.GetComponent<SavePoint>());
+            EngineHost.StepFrames(2);
+            go.GetComponent<SavePoint>().Run();
             int retries = 0;
             System.Action onRetry = () => retries++;
             Messenger.AddListener(StoryEvent.Event_Retry.ToString(), onRetry);
@@ -221,6 +225,10 @@ namespace CAcid.Tests
             Assert.Equal(1, retries);
             Assert.Equal(SavePoint.current.GetRevivePos(), (Vector2)player.transform.position);
             Assert.Equal(90f, player.transform.eulerAngles.z, 1);
+            Assert.True(go.GetComponent<SavePoint>().isInSaveCD);
+            var saved = new SaveModel();
+            saved.Load();
+            Assert.Contains(saved.levelInfos, l => l.chapterID == 0 && l.ID == 0 && !l.isLocked);
         }
     
 
@@ -362,6 +370,15 @@ namespace CAcid.Tests
             Assert.Equal(0.5f, zone.GetComponent<WindZone>().windMain);
             Assert.Equal(90f, weather.GetComponent<AreaEffector2D>().forceAngle);
             Assert.Equal(5000f, snow.GetComponent<ParticleSystem>().emission.rateOverTime.constant);
+
+            // A placed adornment whose animator holds a Win trigger plays it when a car reaches the end.
+            var tree = Make("DeadTree", typeof(Animator), typeof(SpriteRenderer), typeof(DeadTree));
+            tree.GetComponent<DeadTree>().hasWinAnimation = true;
+            tree.GetComponent<Animator>().ResetTrigger("Win");
+            tree.SetActive(true);
+            Map().allPlacedComponents.Add(tree.GetComponent<DeadTree>());
+            Player().isSucceed = true;
+            Assert.True(tree.GetComponent<Animator>().GetBool("Win"));
         }
     
 
@@ -393,8 +410,22 @@ namespace CAcid.Tests
             boss.cc2D = Make("Body", typeof(BoxCollider2D), typeof(CollisionChecker2D)).GetComponent<CollisionChecker2D>();
             boss.watchLineRenderer = Make("Watch", typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
             boss.gameObject.SetActive(true);
-            var player = Player();
+            var player = Car("Player");
+            var picker = player.gameObject.AddComponent<PlayerPicker>();
+            picker.InteractiveIcon = Make("InteractiveIcon").transform;
+            foreach (var part in new[] { picker.InteractiveIcon.gameObject, Make("Helper_PickedRange", typeof(CircleCollider2D), typeof(CollisionChecker2D)) })
+            {
+                part.transform.SetParent(player.transform);
+                part.SetActive(true);
+            }
+            player.gameObject.SetActive(true);
             PlayerManager.instance.primaryPlayer = player;
+            void Interact(Boss_BCU bcu)
+            {
+                bcu.SendMessage("OnTriggerStay2D", player.GetComponent<Collider2D>());
+                Press(PlayerActionInputManager.instance.interactiveKey);
+                EngineHost.StepSeconds(2.2f);
+            }
             var destroyed = new System.Collections.Generic.List<Boss_BCU.BCU_TYPE>();
             Messenger.AddListener<Boss_BCU.BCU_TYPE>("StoryMode_BCU_Destroyed", destroyed.Add);
             var center = Bcu(Boss_BCU.BCU_TYPE.Center);
@@ -403,17 +434,11 @@ namespace CAcid.Tests
             Get<CollisionChecker2D>(center, "m_CC2D").SendMessage("OnTriggerEnter2D", player.transform.Find("Head").GetComponent<Collider2D>());
             Assert.False(player.IsInvoking("AbyssDetect"));
             Assert.Same(center.transform, player.transform.parent);
-            center.OnPlayerInteractiveWork(null);
-            EngineHost.StepSeconds(2.2f);
+            Interact(center);
             Assert.Empty(destroyed);
-            for (var type = Boss_BCU.BCU_TYPE.LeftUpper; type <= Boss_BCU.BCU_TYPE.RightBottom; type++)
-            {
-                Bcu(type).OnPlayerInteractiveWork(null);
-                EngineHost.StepSeconds(2.2f);
-            }
+            for (var type = Boss_BCU.BCU_TYPE.LeftUpper; type <= Boss_BCU.BCU_TYPE.RightBottom; type++) Interact(Bcu(type));
             Assert.False(ccu.hasDestroyed || boss.hasDestroyed);
-            center.OnPlayerInteractiveWork(null);
-            EngineHost.StepSeconds(2.2f);
+            Interact(center);
 
             Assert.True(ccu.hasDestroyed && boss.hasDestroyed);
             Assert.Equal(Boss_BCU.BCU_TYPE.Center, destroyed[destroyed.Count - 1]);
@@ -446,6 +471,34 @@ namespace CAcid.Tests
             Assert.Equal(CauseOfDeath.IceWall, player.codRecorder);
             Assert.False(player.canControl);
             Assert.True(GameOverPanel.instance.isShow);
+
+            // The switch key hands control to the second car, and a robot that kills it names its cause.
+            GameOverPanel.instance.Hide();
+            var manager = PlayerManager.instance;
+            manager.IconHelper = Make("Icons", typeof(PlayerStatusIconHelper)).GetComponent<PlayerStatusIconHelper>();
+            manager.IconHelper.frontItem = Make("Front", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.IconHelper.backItem = Make("Back", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.secondaryHeadIcon = Make("SecondHead", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            var second = Player(true);
+            manager.secondaryPlayer = second;
+            Press(PlayerActionInputManager.instance.switchPlayerKey);
+            Assert.Same(second, manager.primaryPlayer);
+            Assert.Same(player, manager.secondaryPlayer);
+
+            var fence = Make("FenceRobot", typeof(Animator), typeof(FenceRobot));
+            var laser = Make("Laser", typeof(BoxCollider2D));
+            laser.layer = LayerMask.NameToLayer("EffectsLayer");
+            foreach (var (field, part) in new[] { ("m_Another", Make("Another", typeof(Animator))), ("m_Laser", laser) })
+            {
+                part.transform.SetParent(fence.transform);
+                part.SetActive(true);
+                Set(fence.GetComponent<FenceRobot>(), field, part.transform);
+            }
+            fence.SetActive(true);
+            Get<CollisionChecker2D>(second, "m_DeadEffectsInteractiveArea").gameObject.SendMessage("OnTriggerStay2D", laser.GetComponent<Collider2D>());
+            EngineHost.StepSeconds(1.1f);
+            Assert.Equal("dead_dialog_12", GameOverPanel.instance.GetDeadDialogKeyRandom(second.codRecorder));
+            Assert.Equal(L10NManager.instance["dead_dialog_12"], Get<UnityEngine.UI.Text>(GameOverPanel.instance, "m_CODDescLabel").text);
         }
     
 
@@ -470,10 +523,9 @@ namespace CAcid.Tests
             return go;
         }
 
-        [Fact]
-        public void ClearingAChapterUnlocksTheNextOneFromTheStoryPackAndLoadsIt()
+        /// <summary>The level select of the story scene: chapters and levels from the story pack.</summary>
+        static StoryMapManager LevelSelect()
         {
-            StartStory();
             Make("UserInfoManager", typeof(UserInfoManager)).SetActive(true);
             var level = Prefab("LevelItem", typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Toggle), typeof(LevelItem));
             foreach (var image in new[] { "m_HighlightedImage", "m_LockImage", "m_LockImageHighlighted" })
@@ -497,6 +549,29 @@ namespace CAcid.Tests
             Set(manager, "m_ScreenShotImage", Make("Shot", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
             Set(manager, "m_NoSignalText", Make("NoSignal"));
             go.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>The story scene's map with its layers and border.</summary>
+        static MapCreater Map()
+        {
+            var map = Make("MapCreater", typeof(MapCreater));
+            var border = Make("MapBorder", typeof(BoxCollider2D));
+            foreach (var part in new[] { Make("ComponentLayer"), Make("HelperLayer"), border })
+            {
+                part.transform.SetParent(map.transform);
+                part.SetActive(true);
+            }
+            Set(map.GetComponent<MapCreater>(), "m_MapBorder", border);
+            map.SetActive(true);
+            return map.GetComponent<MapCreater>();
+        }
+
+        [Fact]
+        public void ClearingAChapterUnlocksTheNextOneFromTheStoryPackAndLoadsIt()
+        {
+            StartStory();
+            var manager = LevelSelect();
             var clear = Make("ClearPanel", typeof(Animator), typeof(ClearPanel));
             Set(clear.GetComponent<ClearPanel>(), "m_NextLevelButton", Make("Next", typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>());
             clear.SetActive(true);
