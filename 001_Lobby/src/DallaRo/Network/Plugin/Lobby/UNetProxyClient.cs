@@ -99,8 +99,9 @@ namespace DallaRo.Network.Plugin.Lobby
             {
                 if (udpClient != null)
                 {
-                    udpClient.Close();
-                    udpClient = null;
+                    UdpClient closing = udpClient;
+                    udpClient = null; //先置空再关闭：被关闭的客户端的接收回调据此返回
+                    closing.Close();
                 }
             }
             catch (Exception e)
@@ -116,7 +117,7 @@ namespace DallaRo.Network.Plugin.Lobby
             this.localPort = ((IPEndPoint)udpClient.Client.LocalEndPoint).Port;
             this.publicPort = -1;
             this.m_HasRecvPublicEP = false;
-            udpClient.BeginReceive(ReceiveCallBack, null);
+            udpClient.BeginReceive(ReceiveCallBack, udpClient);
         }
 
         /// <summary>
@@ -210,7 +211,9 @@ namespace DallaRo.Network.Plugin.Lobby
 
         void ReceiveCallBack(IAsyncResult result)
         {
-            byte[] datagram = udpClient.EndReceive(result, ref m_RemoteEP);
+            UdpClient client = (UdpClient)result.AsyncState;
+            if (client != udpClient) return; //已关闭（OnDestroy）或已被InitUdpClient替换
+            byte[] datagram = client.EndReceive(result, ref m_RemoteEP);
 
             if (IPAddress.IsLoopback(m_RemoteEP.Address))
             {
@@ -245,7 +248,7 @@ namespace DallaRo.Network.Plugin.Lobby
                 reader.Close();
             }
             datagram = null;
-            udpClient.BeginReceive(ReceiveCallBack, null);
+            udpClient.BeginReceive(ReceiveCallBack, udpClient);
         }
 
         void OnDestroy()
@@ -255,8 +258,9 @@ namespace DallaRo.Network.Plugin.Lobby
             {
                 if (udpClient != null)
                 {
-                    udpClient.Close();
-                    udpClient = null;
+                    UdpClient closing = udpClient;
+                    udpClient = null; //先置空再关闭：被关闭的客户端的接收回调据此返回
+                    closing.Close();
                 }
             }
             catch (Exception e)
