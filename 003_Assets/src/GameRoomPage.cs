@@ -95,12 +95,12 @@ public class GameRoomPage : CAPageBase {
                 if (localPlayer.readyToBegin)
                 {
                     localPlayer.SendReadyToBeginMessage();
-                    readyButton.GetComponentInChildren<Text>().text = L10NManager.instance["ui_button_unready"];
+                    readyButton.GetComponentInChildren<Text>(true).text = L10NManager.instance["ui_button_unready"];
                 }
                 else
                 {
                     localPlayer.SendNotReadyToBeginMessage();
-                    readyButton.GetComponentInChildren<Text>().text = L10NManager.instance["ui_button_ready"];
+                    readyButton.GetComponentInChildren<Text>(true).text = L10NManager.instance["ui_button_ready"];
                 }
             }
         });
@@ -187,10 +187,10 @@ public class GameRoomPage : CAPageBase {
         //根据当前是否准备，更改“准备按钮”的文字
         var selfPlayer = CALobbyPlayer.self;
         if (selfPlayer) {
-            readyButton.GetComponentInChildren<Text>().text = selfPlayer.readyToBegin ?
+            readyButton.GetComponentInChildren<Text>(true).text = selfPlayer.readyToBegin ?
                     L10NManager.instance["ui_button_unready"] : L10NManager.instance["ui_button_ready"];
         } else {
-            readyButton.GetComponentInChildren<Text>().text = L10NManager.instance["ui_button_ready"];
+            readyButton.GetComponentInChildren<Text>(true).text = L10NManager.instance["ui_button_ready"];
         }
 
         if (CAGameLobbyManager.instance != null)
