@@ -1,6 +1,7 @@
 // Stand-in of Unity's networking (UNet HLAPI): the attributes the game puts on its network code.
-// Markers only: with no build step in between, [Command]/[ClientRpc]/[TargetRpc] methods are called
-// directly and [SyncVar] fields are plain fields. NetworkSettings is read by GetNetworkSendInterval.
+// Markers: with no build step in between, [Command]/[ClientRpc]/[TargetRpc] methods are called directly
+// and [SyncVar] fields are plain fields whose hook NetworkIdentity calls when the value changes.
+// NetworkSettings is read by GetNetworkSendInterval.
 // Plain replacement so the game's code runs here.
 using System;
 

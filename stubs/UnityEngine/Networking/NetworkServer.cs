@@ -1,7 +1,7 @@
 // Stand-in of Unity's networking (UNet HLAPI): NetworkServer. One process plays host and client: the
 // server holds the server ends of the in-process connections, calls the handlers registered for each
 // message id, and keeps the spawned objects by netId. Spawned objects are the same objects the local
-// client sees. Plain replacement so the game's code runs here.
+// client sees, which calls the hooks of their changed SyncVars. Plain replacement so the game's code runs here.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -14,6 +14,16 @@ namespace UnityEngine.Networking
         static readonly Dictionary<short, NetworkMessageDelegate> s_Handlers = new Dictionary<short, NetworkMessageDelegate>();
         static readonly Dictionary<NetworkInstanceId, NetworkIdentity> s_Objects = new Dictionary<NetworkInstanceId, NetworkIdentity>();
         static uint s_NextNetId;
+
+        // Once a frame, the client side of each spawned object calls the hooks of the SyncVars that changed.
+        static NetworkServer()
+        {
+            EngineHost.Frame += () =>
+            {
+                foreach (var identity in s_Objects.Values.ToArray())
+                    if (identity != null) identity.CallSyncVarHooks();
+            };
+        }
 
         public static bool active { get; private set; }
 
