@@ -120,12 +120,13 @@ namespace UnityEngine
             Directory.CreateDirectory(Application.persistent);
         }
 
-        // Destroys every object and clears time, input, coroutines, invokes, scenes, quitting, the log filter and the
-        // screen size; registered scenes and prefabs stay. Application.logMessageReceived handlers are dropped, as they
-        // belong to the old objects.
+        // Destroys every object and clears time, input, coroutines, invokes, scenes, networking, quitting, the log filter
+        // and the screen size; registered scenes and prefabs stay. Application.logMessageReceived handlers are dropped, as
+        // they belong to the old objects.
         public static void Reset()
         {
             Engine.Clear();
+            Networking.NetworkServer.Reset();
             SceneManager.ResetScenes();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = Time.levelLoadTime = 0f;
             Time.frameCount = 0;

@@ -49,6 +49,17 @@ namespace UnityEngine.Networking
             s_Objects.Clear();
         }
 
+        // A clean engine (EngineHost.Reset): no server, no clients, no spawned objects; no handler hears of it.
+        internal static void Reset()
+        {
+            active = false;
+            s_Connections.Clear();
+            s_Handlers.Clear();
+            s_Objects.Clear();
+            NetworkClient.allClients.Clear();
+            ClientScene.Clear();
+        }
+
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler)
         {
             s_Handlers[msgType] = handler;
