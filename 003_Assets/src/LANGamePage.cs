@@ -170,8 +170,9 @@ public class LANGamePage : CAPageBase {
 
     private void RecvCallback(IAsyncResult result) {
         IPEndPoint remotePoint = new IPEndPoint(IPAddress.Any, 0);
-        if (m_UdpRecvClient.Client == null) return; //已关闭（OnDestroy）
-        var infoBytes = m_UdpRecvClient.EndReceive(result, ref remotePoint);
+        var recvClient = m_UdpRecvClient;
+        if (recvClient == null) return; //已关闭（OnDestroy先置空再关闭）
+        var infoBytes = recvClient.EndReceive(result, ref remotePoint);
         object obj = FormatterHelper.Deserialize(infoBytes);
         if (obj == null) {
             return;
@@ -352,7 +353,9 @@ public class LANGamePage : CAPageBase {
     private void OnDestroy() {
         CancelInvoke("SendRoomInfo");
         try {
-            m_UdpRecvClient.Close();
+            var recvClient = m_UdpRecvClient;
+            m_UdpRecvClient = null; //先置空再关闭：接收回调据此返回
+            recvClient.Close();
             m_UdpSendClient.Close();
         } catch (Exception e) {
             Debug.Log(e);
