@@ -2,14 +2,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using CAcid.Servers;
 using CAcidServerCommon.DB;
 using CAcidServerCommon.Model;
 using DallaRo.Network.Common.Models.Lobby;
+using DallaRo.Network.Plugin.Lobby;
 using DallaRo.Network.Server.Models;
 using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.Networking.NetworkSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -18,7 +25,7 @@ namespace CAcid.Tests
 {
     public class OnlineTests : IDisposable
     {
-        readonly ServerHost host = ServerHost.Start();
+        readonly ServerHost host = ServerHost.Start(new ServerSettings { RelayAddress = Online.OwnAddress });
         readonly Dictionary<string, string> savedConfig = new Dictionary<string, string>();
 
         public OnlineTests()
@@ -164,15 +171,21 @@ namespace CAcid.Tests
         }
 
         [Fact]
-        public void J18_InternetRoomsAreCreatedOnTheLobbyAndListedOnTheOnlinePage()
+        public void J18_InternetRoomsAreListedAndARelayedJoinReachesTheRoom()
         {
-            var chat = Online.Part<LobbyChatClient>(c => { c.serverIP = "127.0.0.1"; c.serverPort = host.Chat.Port; c.autoReconnect = false; });
-            Online.Part<CAGameLobbyManager>();
-            var item = Online.Part<GameRoomToggleItem>();
-            EngineHost.RegisterPrefab("Prefabs/GameRoomToggleItem", item.gameObject);
-            var page = Online.Part<OnlineGamePage>(p => { p.gameRoomToggleItemPrefab = item.gameObject; p.gameRoomContainer.gameObject.AddComponent<IndexToggleGroup>(); });
+            GameConfig.enableOnline = true;
+            UserInfoManager.instance.SetLoginUser(GameConfig.testUser);
+            var lobby = Online.Lobby(host);
+            var page = (OnlineGamePage)lobby.pageSwitcher.GetPageAtIndex(0);
+            // the room's host, behind a NAT that needs the relay, has its relay client take an endpoint there
+            using var roomHost = new UdpClient(new IPEndPoint(Online.OwnAddress, 0)) { Client = { ReceiveTimeout = 5000 } };
+            var relay = new IPEndPoint(Online.OwnAddress, host.Relay.Port);
+            roomHost.Send(BitConverter.GetBytes((ushort)65535), 2, relay);
+            var reply = new BinaryReader(new MemoryStream(roomHost.Receive(ref relay)));
+            reply.ReadUInt16();
+            var room = new GameRoomInfo { roomID = "r1", roomName = "Room", maxPlayerCapacity = 4, natType = (int)NatType.Symmetric, externalIP = reply.ReadString(), externalPort = reply.ReadUInt16() };
             int created = -1, refused = -1;
-            page.StartCoroutine(CAGameLobbyManager.netLobbyManager.CreateRoom(new GameRoomInfo { roomID = "r1", roomName = "Room", maxPlayerCapacity = 4 }, r => created = r));
+            page.StartCoroutine(CAGameLobbyManager.netLobbyManager.CreateRoom(room, r => created = r));
             page.StartCoroutine(CAGameLobbyManager.netLobbyManager.CreateRoom(new GameRoomInfo { roomName = "No id" }, r => refused = r));
             Online.Until(() => created >= 0 && refused >= 0);
             Assert.Equal(1, created);
@@ -184,16 +197,28 @@ namespace CAcid.Tests
             Assert.Equal("Room", shown.roomNameLabel.text);
             Assert.Equal("0/4", shown.playerCountLabel.text);
             Assert.Same(page.toggleGroup, shown.toggle.group);
-            Online.Until(() => chat.publicIP == "127.0.0.1");
+
+            // the room's public address is not this player's, so the join goes through the relay; the room's game server
+            // is the one of this process
+            Online.Until(() => LobbyChatClient.instance.publicIP == "127.0.0.1");
+            shown.toggle.isOn = true;
+            NetworkServer.Listen(lobby.networkPort);
+            page.joinOnlineGameBtn.onClick.Invoke();
+            Online.Until(() => GameRoomPage.instance.gameObject.activeSelf);
+            Assert.True(lobby.isProxy);
+            // the client's game traffic to its relay client reaches the room's host
+            using var game = new UdpClient();
+            game.Send(new byte[] { 1, 2, 3 }, 3, new IPEndPoint(IPAddress.Loopback, UNetProxyClient.instance.localPort));
+            Assert.Equal(new byte[] { 1, 2, 3 }, roomHost.Receive(ref relay));
         }
 
         [Fact]
-        public void J19_LanRoomsHeardOnTheBroadcastPortAreListedAndExpireWhenSilent()
+        public void J19_LanRoomsAreListedAndExpireAndAHostLeavesARoomAndCreatesASecond()
         {
-            Online.Part<CAGameLobbyManager>();
-            var item = Online.Part<GameRoomToggleItem>();
-            EngineHost.RegisterPrefab("Prefabs/LanRoomToggleItem", item.gameObject);
-            var page = Online.Part<LANGamePage>(p => { p.gameRoomToggleItemPrefab = item.gameObject; p.gameRoomInfoInput = Online.Part<GameRoomInfoInput>(); p.gameRoomContainer.gameObject.AddComponent<ToggleGroup>(); });
+            GameConfig.enableOnline = false;
+            UserInfoManager.instance.SetLoginUser(GameConfig.testUser);
+            Online.Lobby(host);
+            var page = LANGamePage.instance;
             using (var udp = new System.Net.Sockets.UdpClient())
             {
                 for (int i = 1; i <= 6; i++)
@@ -212,20 +237,40 @@ namespace CAcid.Tests
             EngineHost.StepSeconds(page.reserveInterval + page.refreshInterval);
             Assert.Null(page.CheckGameRoomByIP("10.0.0.6"));
             Assert.True(page.noneGameLabel.activeSelf);
+
+            for (int room = 0; room < 2; room++)
+            {
+                page.gameRoomInfoInput.confirmButton.onClick.Invoke();
+                Online.Until(() => GameRoomPage.instance.lobbyPlayers.Count == 1);
+                GameRoomPage.instance.backButton.onClick.Invoke();
+                UnityEngine.Object.FindObjectOfType<MessageBox>().okButton.onClick.Invoke();
+                Online.Until(() => page.gameObject.activeSelf && GameRoomPage.instance.lobbyPlayers.Count == 0);
+            }
         }
 
         [Fact]
-        public void J20_HostedRoomShowsThePlayerCardAndStartsWhenAllAreReady()
+        public void J20_HostedRoomShowsTheCardsWithTheSecondPlayersNameAndStartsWhenAllAreReady()
         {
             GameConfig.enableOnline = false;
             UserInfoManager.instance.SetLoginUser(GameConfig.testUser);
             var room = new GameRoomInfo { roomID = "r2", roomName = "Room", maxPlayerCapacity = 4 };
-            var page = Online.Part<GameRoomPage>();
-            var lobby = Online.Host(l => { l.isHost = true; l.hostGameRoomInfo = room; l.lobbyPlayerPrefab = Online.Part<CALobbyPlayer>(null, false); });
+            MapPackInfo.CurrentMapPackInfo = CommonTools.LoadMapPackData()[0];
+            var lobby = Online.Host(host, l => l.hostGameRoomInfo = room);
+            var page = GameRoomPage.instance;
             int created = -1;
             lobby.StartCoroutine(CAGameLobbyManager.netLobbyManager.CreateRoom(room, r => created = r));
             Online.Until(() => created == 1 && page.lobbyPlayers.Count == 1);
             Assert.True(page.lobbyPlayers[0].readyToBegin);
+
+            // the second player's client joins, its card sends its name and it gets ready
+            var second = new NetworkClient();
+            second.Connect("127.0.0.1", lobby.networkPort);
+            second.Send(MsgType.Ready, new EmptyMessage());
+            second.Send(MsgType.AddPlayer, new IntegerMessage(0));
+            Online.Until(() => page.lobbyPlayers.Count == 2);
+            page.lobbyPlayers[1].CmdChangeName("Bob");
+            second.Send(MsgType.LobbyReadyToBegin, new LobbyReadyToBeginMessage { slotId = page.lobbyPlayers[1].slot, readyState = true });
+            Online.Until(() => page.lobbyPlayers[1].playerNameLabel.text == "Bob");
 
             page.startButton.onClick.Invoke();
             List<GameRoomInfo> listed = null;
@@ -235,24 +280,31 @@ namespace CAcid.Tests
                 EngineHost.StepFrames(3);
                 return listed != null && listed[0].isPlaying;
             });
-            Assert.Equal(1, listed[0].currentPlayerCount);
+            Assert.Equal(2, listed[0].currentPlayerCount);
         }
 
         [Fact]
-        public void J21_TempScoreGoesToTheHostAndComesBackToTheScoreTables()
+        public void J21_TwoMapsOfTheShippedPackArePlayedInARowAndTheTempScoreComesBack()
         {
-            MapPackInfo.CurrentMapPackInfo = new MapPackInfo { packName = "Pack", GUID = MapPackInfo.GetNewGuid() };
-            MapPackInfo.CurrentMapPackInfo.mapNameList.Add("m1");
+            GameConfig.enableOnline = false;
+            UserInfoManager.instance.SetLoginUser(GameConfig.testUser);
+            var pack = MapPackInfo.CurrentMapPackInfo = CommonTools.LoadMapPackData()[0];
             var temp = Online.Part<GameScoreTempFormPanel>();
-            Online.Part<GameScoreFormPanel>();
-            Online.Host(null);
-            PlayerActionScore.InitAllPlayers();
+            Online.Part<GameScoreFormPanel>(p => p.playerGameScoreModelItemPrefab = Online.Part<PlayerGameScoreItemUI>(null, false).gameObject);
+            Online.Host(host, l => l.playScene = Online.PlayScene());
+            GameRoomPage.instance.startButton.onClick.Invoke();
+            Online.Until(() => MapCreater.instance != null && MapCreater.instance.isRun);
+            string first = MapCreater.instance.mapName;
 
-            GameManager.instance.selfScoreModel = new PlayerGameScoreModel { connectionId = PlayerActionScore.allPlayersScores[0].connectionId, playerName = "me", gameScore = 7 };
+            GameManager.instance.selfScoreModel.gameScore = 7;
             GameManager.instance.SendTempScore();
             Online.Until(() => temp.modelList.Count > 0);
             Assert.Equal(7, temp.modelList[0].gameScore);
             Assert.Equal(7, GameScoreFormPanel.instance.modelList[0].gameScore);
+
+            GameManager.instance.OnMapEvent(GameManager.MapEvent.CompleteMap);
+            Online.Until(() => MapCreater.instance.isRun && MapCreater.instance.mapName != first, 10);
+            Assert.Equal(pack.mapNameList.OrderBy(n => n), GameManager.instance.usedMapNameList.OrderBy(n => n));
         }
 
         [Fact]
@@ -370,17 +422,137 @@ namespace CAcid.Tests
             return part;
         }
 
-        /// <summary>The lobby manager hosting, with the room chat UI and the game manager and room chat prefabs it spawns.</summary>
-        public static CAGameLobbyManager Host(Action<CAGameLobbyManager> setup)
+        /// <summary>The multiplayer scene with the lobby manager hosting, on the game room page as a room form leaves it.</summary>
+        public static CAGameLobbyManager Host(ServerHost host, Action<CAGameLobbyManager> setup = null)
         {
-            var lobby = Part(setup);
-            PrefabRepertory.instance.gameManager = Part<GameManager>(null, false).gameObject;
-            PrefabRepertory.instance.chatRoomManager = Part<ChatRoomManager>(null, false).gameObject;
+            var lobby = Lobby(host, setup);
+            lobby.isHost = true;
+            GameRoomPage.instance.Enable();
+            lobby.pageSwitcher.SwitchToIndex(2);
             lobby.StartHost();
-            Part<ChatRoomUIRoot>();
             EngineHost.StepFrames(3);
             return lobby;
         }
+
+        /// <summary>The multiplayer scene: the lobby manager switching the internet rooms, LAN rooms and game room pages,
+        /// each room form listing the shipped map packs, and the relay client pointed at the relay.</summary>
+        public static CAGameLobbyManager Lobby(ServerHost host, Action<CAGameLobbyManager> setup = null)
+        {
+            Part<LobbyChatClient>(c => { c.serverIP = "127.0.0.1"; c.serverPort = host.Chat.Port; c.autoReconnect = false; });
+            Part<UNetProxyClient>(p => { p.proxyServerIP = OwnAddress.ToString(); p.proxyServerPort = host.Relay.Port; });
+            var pages = Node("Pages", null);
+            pages.SetActive(false);
+            var lobby = Part<CAGameLobbyManager>(l =>
+            {
+                l.pageSwitcher = pages.AddComponent<PageSwitcher>();
+                l.needActivatingObjects = new GameObject[0];
+                l.lobbyPlayerPrefab = Part<CALobbyPlayer>(p => p.headPotraitButton.gameObject.AddComponent<Image>(), false);
+                if (setup != null) setup(l);
+            });
+            PrefabRepertory.instance.gameManager = Part<GameManager>(null, false).gameObject;
+            PrefabRepertory.instance.chatRoomManager = Part<ChatRoomManager>(m => Drop(m.currentUI), false).gameObject;
+            Part<ChatRoomUIRoot>();
+            var item = Part<GameRoomToggleItem>(i => i.lineSprites = new Sprite[0], false).gameObject;
+            Part<OnlineGamePage>(p => { p.gameRoomToggleItemPrefab = item; p.gameRoomContainer.gameObject.AddComponent<IndexToggleGroup>(); p.gameRoomInfoInput = RoomForm(p.gameRoomInfoInput); }).transform.SetParent(pages.transform, false);
+            Part<LANGamePage>(p => { p.gameRoomToggleItemPrefab = item; p.gameRoomContainer.gameObject.AddComponent<ToggleGroup>(); p.gameRoomInfoInput = RoomForm(p.gameRoomInfoInput); }).transform.SetParent(pages.transform, false);
+            Part<GameRoomPage>(p =>
+            {
+                Drop(p.playerInfoShowPanel);
+                p.playerInfoShowPanel = Part<PlayerInfoShowPanel>();
+                Node("TitleLabel", Node("TitleBG", p.transform).transform).AddComponent<Text>();
+            }).transform.SetParent(pages.transform, false);
+            pages.SetActive(true);
+            EngineHost.Step();
+            return lobby;
+        }
+
+        /// <summary>Registers the play scene (engine data), returning its name: the map with the grid and component prefabs
+        /// the shipped maps use, the camera, the cursor, the input, the loading page, the car picker and the result animation.</summary>
+        public static string PlayScene()
+        {
+            EngineHost.RegisterPrefab("GroundGrid", Part<GroundGrid>(g => g.gameObject.AddComponent<SpriteRenderer>(), false).gameObject);
+            EngineHost.RegisterPrefab("TerrainGrid", Part<TerrainGrid>(g =>
+            {
+                g.gameObject.AddComponent<SpriteRenderer>();
+                for (int i = 0; i < 9; i++) Node("Sub" + i, g.transform.Find("m_SubGridGroup")).AddComponent<SpriteRenderer>();
+            }, false).gameObject);
+            MapComponent<StartPoint>(c => c.tag = "StartPoint");
+            MapComponent<EndPoint>();
+            MapComponent<RoadSign>();
+            var parts = new GameObject[]
+            {
+                Part<MapCreater>(m =>
+                {
+                    Node("ComponentLayer", m.transform).AddComponent<SpriteRendererGroup>();
+                    Node("HelperLayer", m.transform);
+                    for (int i = 0; i < 4; i++) m.transform.Find("m_MapBorder").gameObject.AddComponent<BoxCollider2D>();
+                }, false).gameObject,
+                Part<GameCamera>(c =>
+                {
+                    c.tag = "MainCamera";
+                    c.gameObject.AddComponent<Camera>();
+                    c.gameObject.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+                    c.gameObject.AddComponent<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>();
+                }, false).gameObject,
+                Part<CursorController>(null, false).gameObject,
+                Part<TempObjPool>(null, false).gameObject,
+                Part<PlayerActionInputManager>(null, false).gameObject,
+                Part<StoryEventController>(null, false).gameObject,
+                Part<LoadingPage>(null, false).gameObject,
+                Part<CharacterSelector>(null, false).gameObject,
+                Part<GameResultUIAnimationController>(r => r.gameObject.AddComponent<Animator>(), false).gameObject,
+            };
+            EngineHost.RegisterScene("PlayScene", () =>
+            {
+                foreach (var part in parts) UnityEngine.Object.Instantiate(part);
+                var terrains = Node("TerrainPicker", null).AddComponent<TerrainPicker>();
+                typeof(TerrainPicker).GetField("m_AllTerrains", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(terrains, new[] { new TerrainInfo() });
+                Content(terrains);
+            });
+            return "PlayScene";
+        }
+
+        /// <summary>A map component's prefab, found where MapCreater loads it.</summary>
+        static void MapComponent<T>(Action<T> setup = null) where T : ComponentBase
+        {
+            EngineHost.RegisterPrefab("Prefabs/Components/" + typeof(T).Name, Part<T>(c =>
+            {
+                foreach (var type in new[] { typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Animator), typeof(ActionGroup) }) c.gameObject.AddComponent(type);
+                Node("RuntimeCollider", c.transform).AddComponent<BoxCollider2D>().tag = "RuntimeCollider";
+                if (setup != null) setup(c);
+            }, false).gameObject);
+        }
+
+        /// <summary>Gives a picker its scroll view's content.</summary>
+        static void Content(TogglePickerBase picker)
+        {
+            typeof(TogglePickerBase).GetField("m_ContentTran", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(picker, picker.transform);
+        }
+
+        /// <summary>A room form in place of the bare one, its map picker listing the shipped map packs.</summary>
+        static GameRoomInfoInput RoomForm(GameRoomInfoInput bare)
+        {
+            Drop(bare);
+            return Part<GameRoomInfoInput>(f =>
+            {
+                f.gameObject.AddComponent<CanvasGroup>();
+                for (int i = 0; i < 2; i++) Node("Toggle" + i, f.needPasswordSwitch.transform).AddComponent<IndexToggle>();
+                f.mapFilePicker.toggleItemPrefab = Part<MapPackToggleItem>(i => i.gameObject.AddComponent<Toggle>(), false).gameObject;
+                Content(f.mapFilePicker);
+            });
+        }
+
+        /// <summary>Drops the bare child that Part made for a field the scene fills with a part of its own.</summary>
+        static void Drop(Component bare)
+        {
+            UnityEngine.Object.DestroyImmediate(bare.gameObject);
+        }
+
+        /// <summary>This machine's first address other than loopback: UNetProxyClient takes a datagram from loopback for
+        /// local game traffic, so the relay answers only from another address.</summary>
+        public static readonly IPAddress OwnAddress = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up)
+            .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address)
+            .FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a)) ?? IPAddress.Loopback;
 
         /// <summary>A user registered on the game server, as it answered.</summary>
         public static User Register(string name, string password)
