@@ -9,13 +9,10 @@ using UnityEngine;
 public partial class MapCreater
 {
     /// <summary>
-    /// 只把地图文件的网格解析为网格信息（不生成网格对象），由 LoadDynamic 按镜头位置显示附近的网格；
-    /// 组件和动作组与 InitMapWithJsonFile_Async 一样生成
+    /// 读取地图文件（资源或文件系统），设置地图名和网格尺寸；InitMapWithJsonFile_Async 与动态加载共用
     /// </summary>
-    IEnumerator InitMapWithJsonFile_OnlyWithInfo_Asyn(string filePath, MapFileType fileType = MapFileType.FileSystem, System.Action callBack = null)
+    JsonData ReadMapFile(string filePath, MapFileType fileType)
     {
-        this.needDynamicLoad = true;
-
         string jsonString = string.Empty;
         if (fileType == MapFileType.Resources)
         {
@@ -32,9 +29,20 @@ public partial class MapCreater
 
         mapName = Path.GetFileNameWithoutExtension(filePath);
 
-        Size gridSize = new Size((int)mapData["mapInfo"]["mapGridSize"]["width"], (int)mapData["mapInfo"]["mapGridSize"]["height"]);
+        mapGridSize = new Size((int)mapData["mapInfo"]["mapGridSize"]["width"], (int)mapData["mapInfo"]["mapGridSize"]["height"]);
+        return mapData;
+    }
 
-        mapGridSize = gridSize;
+    /// <summary>
+    /// 只把地图文件的网格解析为网格信息（不生成网格对象），由 LoadDynamic 按镜头位置显示附近的网格；
+    /// 组件和动作组与 InitMapWithJsonFile_Async 一样生成
+    /// </summary>
+    IEnumerator InitMapWithJsonFile_OnlyWithInfo_Asyn(string filePath, MapFileType fileType = MapFileType.FileSystem, System.Action callBack = null)
+    {
+        this.needDynamicLoad = true;
+
+        JsonData mapData = ReadMapFile(filePath, fileType);
+        Size gridSize = mapGridSize;
 
         PreInitMap(gridSize);
 

@@ -580,25 +580,8 @@ public partial class MapCreater : MonoBehaviour
         int operCount = 0;
         int currentOperCount = 0;
 
-        string jsonString = string.Empty;
-        if (fileType == MapFileType.Resources)
-        {
-            TextAsset obj = Resources.Load(filePath) as TextAsset;
-            jsonString = obj.text;
-        }
-        else
-        {
-            string fileName;
-            jsonString = CommonTools.ReadJsonAndroid(filePath, out fileName);
-        }
-
-        JsonData mapData = JsonMapper.ToObject(jsonString);
-
-        mapName = Path.GetFileNameWithoutExtension(filePath);
-
-        Size gridSize = new Size((int)mapData["mapInfo"]["mapGridSize"]["width"], (int)mapData["mapInfo"]["mapGridSize"]["height"]);
-
-        mapGridSize = gridSize;
+        JsonData mapData = ReadMapFile(filePath, fileType);
+        Size gridSize = mapGridSize;
 
         if (GameConfig.gameMode == GameMode.MapEditing)
         {
