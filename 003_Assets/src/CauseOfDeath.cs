@@ -51,4 +51,12 @@ public enum CauseOfDeath
     /// 死于BOSS机兽
     /// </summary>
     BossRobot = 12,
+    /// <summary>
+    /// 死于追逐机兽
+    /// </summary>
+    ChaseRobot = 13,
+    /// <summary>
+    /// 死于巡逻陷阱
+    /// </summary>
+    PatrolTrap = 14,
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -499,6 +500,43 @@ namespace CAcid.Tests
             EngineHost.StepSeconds(1.1f);
             Assert.Equal("dead_dialog_12", GameOverPanel.instance.GetDeadDialogKeyRandom(second.codRecorder));
             Assert.Equal(L10NManager.instance["dead_dialog_12"], Get<UnityEngine.UI.Text>(GameOverPanel.instance, "m_CODDescLabel").text);
+        }
+
+        [Fact]
+        public void APatrolTrapsAndAChaseRobotsDamageAreaKillTheCarWithTheirCause()
+        {
+            StartStory();
+            GameOver();
+            var trap = Make("PatrolTrap", typeof(PatrolTrap));
+            var robot = Make("ChaseRobot", typeof(Animator), typeof(ChaseRobot));
+            foreach (var (hazard, parts) in new[] { (trap, new[] { "TrapEffect" }), (robot, new[] { "Helper_WatchCollider", "MaxChase" }) })
+            {
+                foreach (var name in new[] { "RuntimeCollider", "RuntimeDamageCollider" }.Concat(parts))
+                {
+                    var part = Make(name, typeof(BoxCollider2D), typeof(CircleCollider2D), typeof(CollisionChecker2D), typeof(LineRenderer), typeof(SpriteRenderer));
+                    part.layer = LayerMask.NameToLayer("EffectsLayer");
+                    part.transform.SetParent(hazard.transform);
+                    part.SetActive(true);
+                }
+                hazard.SetActive(true);
+                hazard.GetComponent<ComponentBase>().Run();
+            }
+            trap.GetComponent<PatrolTrap>().ActiveTrapCD = 0.5f;
+            EngineHost.StepSeconds(0.6f);
+            foreach (var (hazard, cause) in new[] { (trap, CauseOfDeath.PatrolTrap), (robot, CauseOfDeath.ChaseRobot) })
+            {
+                var damage = hazard.transform.Find("RuntimeDamageCollider").GetComponent<BoxCollider2D>();
+                Assert.True(damage.enabled);
+                var player = Player(true);
+                PlayerManager.instance.primaryPlayer = player;
+                EngineHost.StepFrames(2);
+                Get<CollisionChecker2D>(player, "m_DeadEffectsInteractiveArea").gameObject.SendMessage("OnTriggerStay2D", damage);
+                Assert.True(player.isDead);
+                Assert.Equal(cause, player.codRecorder);
+                EngineHost.StepSeconds(1.1f);
+                Assert.Equal(L10NManager.instance["dead_dialog_" + (int)cause], Get<UnityEngine.UI.Text>(GameOverPanel.instance, "m_CODDescLabel").text);
+                GameOverPanel.instance.Hide();
+            }
         }
     
 
