@@ -128,10 +128,23 @@ namespace CAcid.Servers
             return Succeed("上传成功", JsonMapper.ToJson(pack));
         }
 
+        /// <summary>
+        /// 客户端的地图包信息：上传文本里的mapPackInfo，加上mapPackMapList的地图名
+        /// </summary>
         private ReturnMessage GetMapPackJson(string guid)
         {
             MapPackInfo pack;
-            return guid != null && m_MapPacks.TryGetValue(guid, out pack) ? Succeed("获取成功", JsonMapper.ToJson(pack)) : Fail("地图包不存在");
+            if (guid == null || !m_MapPacks.TryGetValue(guid, out pack))
+                return Fail("地图包不存在");
+
+            JsonData text = JsonMapper.ToObject(pack.Json);
+            JsonData info = text["mapPackInfo"];
+            JsonData mapNameList = new JsonData();
+            mapNameList.SetJsonType(JsonType.Array);
+            foreach (JsonData map in text["mapPackMapList"])
+                mapNameList.Add(map["mapName"]);
+            info["mapNameList"] = mapNameList;
+            return Succeed("获取成功", info.ToJson());
         }
 
         private ReturnMessage GetMapPackExtraInfo(int userID, string guid, int packType)
