@@ -41,7 +41,12 @@ namespace UnityEngine
             Engine.Broadcast("Update");
             Engine.RunInvokes();
             Engine.RunCoroutines(Engine.Phase.Update);
-            Frame?.Invoke();
+            if (Frame != null)
+                foreach (Action subscriber in Frame.GetInvocationList())
+                {
+                    try { subscriber(); }
+                    catch (Exception ex) { Debug.LogException(ex); }
+                }
             Engine.Broadcast("LateUpdate");
             foreach (var o in Engine.FindObjects(typeof(Camera), false)) if (o is Camera cam && cam.isEnabled) cam.Render();
             Event.RunGUI();

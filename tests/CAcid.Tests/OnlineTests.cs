@@ -202,6 +202,14 @@ namespace CAcid.Tests
             // is the one of this process
             Online.Until(() => LobbyChatClient.instance.publicIP == "127.0.0.1");
             shown.toggle.isOn = true;
+            // while the room's game server doesn't answer, the join fails and the lobby handles the disconnect
+            var logged = new List<string>();
+            Application.LogCallback log = (text, stack, type) => logged.Add(stack);
+            Application.logMessageReceived += log;
+            page.joinOnlineGameBtn.onClick.Invoke();
+            EngineHost.StepFrames(3);
+            Application.logMessageReceived -= log;
+            Assert.Contains(logged, stack => stack.Contains("CAGameLobbyManager.OnClientDisconnect"));
             NetworkServer.Listen(lobby.networkPort);
             page.joinOnlineGameBtn.onClick.Invoke();
             Online.Until(() => GameRoomPage.instance.gameObject.activeSelf);
@@ -336,10 +344,12 @@ namespace CAcid.Tests
             User user = Online.Register("gina", "pw1234");
             UserInfoManager.instance.SetLoginUser(user);
             var pack = new MapPackInfo { packName = "Pack", GUID = MapPackInfo.GetNewGuid() };
-            pack.mapNameList.Add("m1");
+            pack.mapNameList.AddRange(new[] { "m1", "m2" });
             var handle = new MapPackRequestSendHandle();
             Assert.True(handle.UploadMapPackInfo(pack).IsSuccess);
-            Assert.Equal(pack.GUID, handle.DownloadMapPack(pack.GUID).GUID);
+            var downloaded = handle.DownloadMapPack(pack.GUID);
+            Assert.Equal(new[] { pack.GUID, "Pack" }, new[] { downloaded.GUID, downloaded.packName });
+            Assert.Equal(pack.mapNameList, downloaded.mapNameList);
 
             var record = new PlayerMapInfo { Score = 30, MapProgress = 2, FastSecond = 50, User = user, MapPack = new CAcidServerCommon.Model.MapPackInfo { GUID = pack.GUID } };
             bool sent = false;
