@@ -204,6 +204,7 @@ public class PlayerAction : NetworkBehaviour {
         if (GameConfig.gameMode == GameMode.MultiPlaying) {
                      
             this.mainCollider.enabled = !value;
+            deadPoint.SetEnable(value);
             if (isLocalPlayer) {
                 if (value) {
                     LocalDeadAction();
