@@ -78,8 +78,8 @@ public class PlayerGameScoreItemUI : MonoBehaviour
         {
             GameScoreFormPanel.instance.expSliderHelper.SetDefaultValue(((float)model.levelScore) / (float)GameConfig.GetNextLevelNeedExp(model.level));
             // 播放加本次经验值的动画
-            StartCoroutine(AddScoreWithAnimation(model, model.mapExp));
             isAddExpAnimation = true;
+            StartCoroutine(AddScoreWithAnimation(model, model.mapExp));
         }
     }
 
