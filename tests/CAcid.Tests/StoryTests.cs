@@ -1,69 +1,19 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static CAcid.Tests.Game;
 
 namespace CAcid.Tests
 {
     public class StoryTests
     {
-        /// <summary>Sets a serialized field the way the engine fills it from a prefab.</summary>
-        static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
-
         static T Get<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
 
-        static FieldInfo Field(object target, string field)
-        {
-            var t = target.GetType();
-            FieldInfo f = null;
-            while (f == null && t != null) { f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); t = t.BaseType; }
-            return f;
-        }
-
-        /// <summary>An object with the given components, added inactive and then woken as a prefab instance is.</summary>
-        static GameObject Make(string name, params System.Type[] components)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            foreach (var c in components) go.AddComponent(c);
-            return go;
-        }
-
-        /// <summary>The car prefab, as engine data: body, buffs, skills, "Head", wheels and trigger areas. Unless
-        /// running, its own Start and Update stay off and tests drive what they need.</summary>
+        /// <summary>A car in the scene (see Game.Car).</summary>
         static PlayerAction Player(bool running = false)
         {
             var player = Car("Player", running);
             player.gameObject.SetActive(true);
-            return player;
-        }
-
-        static PlayerAction Car(string name, bool running = false)
-        {
-            var go = Make(name, typeof(Rigidbody2D), typeof(Animator), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteList),
-                typeof(BuffManager), typeof(SkillManager), typeof(SyncPosition), typeof(SyncRotation), typeof(PlayerAction));
-            go.GetComponent<SpriteList>().sprites = new Sprite[0];
-            var player = go.GetComponent<PlayerAction>();
-            GameObject Child(string name, Transform parent, params System.Type[] components)
-            {
-                var child = Make(name, components);
-                child.transform.SetParent(parent);
-                child.SetActive(true);
-                return child;
-            }
-            Child("Head", go.transform, typeof(BoxCollider2D));
-            player.shadow = Child("Shadow", go.transform, typeof(SpriteRenderer)).transform;
-            player.runSE = Child("RunSE", go.transform);
-            player.idleSE = Child("IdleSE", go.transform);
-            player.wheelController = Child("Wheels", go.transform, typeof(WheelTrailController)).GetComponent<WheelTrailController>();
-            for (int i = 0; i < 3; i++) Child("Trail" + i, player.wheelController.transform, typeof(ParticleSystem));
-            var areas = Child("Areas", go.transform).transform;
-            foreach (var area in new[] { "m_HeadTerrainInteractiveArea", "m_TailTerrainInteractiveArea", "m_DeadEffectsInteractiveArea" })
-                Set(player, area, Child(area, areas, typeof(BoxCollider2D), typeof(CollisionChecker2D)).GetComponent<CollisionChecker2D>());
-            player.characterId = 1;
-            player.buffManager = go.GetComponent<BuffManager>();
-            player.enabled = running;
-            go.tag = "Player";
             return player;
         }
 
