@@ -262,14 +262,8 @@ namespace CAcid.Tests
             Online.Until(() => created == 1 && page.lobbyPlayers.Count == 1);
             Assert.True(page.lobbyPlayers[0].readyToBegin);
 
-            // the second player's client joins, its card sends its name and it gets ready
-            var second = new NetworkClient();
-            second.Connect("127.0.0.1", lobby.networkPort);
-            second.Send(MsgType.Ready, new EmptyMessage());
-            second.Send(MsgType.AddPlayer, new IntegerMessage(0));
-            Online.Until(() => page.lobbyPlayers.Count == 2);
-            page.lobbyPlayers[1].CmdChangeName("Bob");
-            second.Send(MsgType.LobbyReadyToBegin, new LobbyReadyToBeginMessage { slotId = page.lobbyPlayers[1].slot, readyState = true });
+            // the second player's client joins and gets ready, and its card sends its name
+            Online.Join(lobby).CmdChangeName("Bob");
             Online.Until(() => page.lobbyPlayers[1].playerNameLabel.text == "Bob");
 
             page.startButton.onClick.Invoke();
@@ -284,27 +278,59 @@ namespace CAcid.Tests
         }
 
         [Fact]
-        public void J21_TwoMapsOfTheShippedPackArePlayedInARowAndTheTempScoreComesBack()
+        public void J21_TwoPlayersPlayThePackWithARescueAndTheResultsPlayTheExpGained()
         {
-            GameConfig.enableOnline = false;
-            UserInfoManager.instance.SetLoginUser(GameConfig.testUser);
+            GameConfig.enableOnline = true;
+            UserInfoManager.instance.SetLoginUser(Online.Register("hank", "pw1234"));
             var pack = MapPackInfo.CurrentMapPackInfo = CommonTools.LoadMapPackData()[0];
             var temp = Online.Part<GameScoreTempFormPanel>();
-            Online.Part<GameScoreFormPanel>(p => p.playerGameScoreModelItemPrefab = Online.Part<PlayerGameScoreItemUI>(null, false).gameObject);
-            Online.Host(host, l => l.playScene = Online.PlayScene());
+            var results = Online.Part<GameScoreFormPanel>(p =>
+            {
+                p.playerGameScoreModelItemPrefab = Online.Part<PlayerGameScoreItemUI>(null, false).gameObject;
+                Online.Drop(p.expSliderHelper);
+                p.expSliderHelper = Online.Part<ExpSliderHelper>();
+            });
+            var car = Game.Car("Car", true).gameObject;
+            EngineHost.RegisterPrefab("Prefabs/Car", car);
+            PrefabRepertory.instance.playerPrefabs = new[] { car };
+            var lobby = Online.Host(host, l => l.playScene = Online.PlayScene());
+            var card = Online.Join(lobby);
             GameRoomPage.instance.startButton.onClick.Invoke();
-            Online.Until(() => MapCreater.instance != null && MapCreater.instance.isRun);
+            // each map runs once the second player's client reports it loaded
+            Func<bool> running = () => { card.CmdSyncMapInitProgress(100); return MapCreater.instance != null && MapCreater.instance.isRun; };
+            Online.Until(running);
             string first = MapCreater.instance.mapName;
 
             GameManager.instance.selfScoreModel.gameScore = 7;
             GameManager.instance.SendTempScore();
             Online.Until(() => temp.modelList.Count > 0);
             Assert.Equal(7, temp.modelList[0].gameScore);
-            Assert.Equal(7, GameScoreFormPanel.instance.modelList[0].gameScore);
+            Assert.Equal(7, results.modelList[0].gameScore);
+
+            // each player picks a car; the host's dies, and the other car's touch on its wreck revives it
+            CALobbyPlayer.self.SpawnPlayer(1);
+            card.CmdSpawnPlayer(1);
+            Online.Until(() => GameManager.instance.allPlayers.Count == 2);
+            var self = PlayerAction.self;
+            var rescuer = GameManager.instance.allPlayers.Find(p => p != self);
+            self.SetIsDead(true);
+            Online.Until(() => self.deadPoint.gameObject.activeSelf);
+            self.deadPoint.SendMessage("OnTriggerEnter2D", rescuer.GetComponent<Collider2D>());
+            Online.Until(() => !self.isDead && !self.deadPoint.gameObject.activeSelf);
+            Assert.Equal(1, PlayerActionScore.FindScoreWithPlayer(rescuer).rescureCount);
 
             GameManager.instance.OnMapEvent(GameManager.MapEvent.CompleteMap);
-            Online.Until(() => MapCreater.instance.isRun && MapCreater.instance.mapName != first, 10);
+            Online.Until(() => running() && MapCreater.instance.mapName != first, 10);
             Assert.Equal(pack.mapNameList.OrderBy(n => n), GameManager.instance.usedMapNameList.OrderBy(n => n));
+
+            // the last map done, the match is won and the local row's bar plays the exp gained
+            GameManager.instance.OnMapEvent(GameManager.MapEvent.CompleteMap);
+            Online.Until(() => results.isShow, 10);
+            EngineHost.StepSeconds(2);
+            var local = GameManager.instance.selfScoreModel;
+            Assert.True(local.mapExp > 0);
+            Assert.Equal("+" + local.mapExp, results.expSliderHelper.InfoText.text);
+            Assert.Equal(Mathf.Round(100f * (local.levelScore + local.mapExp) / GameConfig.GetNextLevelNeedExp(local.level)), results.expSliderHelper.Value);
         }
 
         [Fact]
@@ -434,6 +460,19 @@ namespace CAcid.Tests
             return lobby;
         }
 
+        /// <summary>A second player's client joined to the hosted room and ready, as its card.</summary>
+        public static CALobbyPlayer Join(CAGameLobbyManager lobby)
+        {
+            var page = GameRoomPage.instance;
+            var second = new NetworkClient();
+            second.Connect("127.0.0.1", lobby.networkPort);
+            second.Send(MsgType.Ready, new EmptyMessage());
+            second.Send(MsgType.AddPlayer, new IntegerMessage(0));
+            Until(() => page.lobbyPlayers.Count == 2);
+            second.Send(MsgType.LobbyReadyToBegin, new LobbyReadyToBeginMessage { slotId = page.lobbyPlayers[1].slot, readyState = true });
+            return page.lobbyPlayers[1];
+        }
+
         /// <summary>The multiplayer scene: the lobby manager switching the internet rooms, LAN rooms and game room pages,
         /// each room form listing the shipped map packs, and the relay client pointed at the relay.</summary>
         public static CAGameLobbyManager Lobby(ServerHost host, Action<CAGameLobbyManager> setup = null)
@@ -467,7 +506,8 @@ namespace CAcid.Tests
         }
 
         /// <summary>Registers the play scene (engine data), returning its name: the map with the grid and component prefabs
-        /// the shipped maps use, the camera, the cursor, the input, the loading page, the car picker and the result animation.</summary>
+        /// the shipped maps use, the camera, the cursor, the input, the loading page, the car picker, the result animation, the car's
+        /// status, death and HUD displays, the joystick and the debug panel.</summary>
         public static string PlayScene()
         {
             EngineHost.RegisterPrefab("GroundGrid", Part<GroundGrid>(g => g.gameObject.AddComponent<SpriteRenderer>(), false).gameObject);
@@ -501,6 +541,11 @@ namespace CAcid.Tests
                 Part<LoadingPage>(null, false).gameObject,
                 Part<CharacterSelector>(null, false).gameObject,
                 Part<GameResultUIAnimationController>(r => r.gameObject.AddComponent<Animator>(), false).gameObject,
+                Part<PlayerStatusPanel>(null, false).gameObject,
+                Part<DeadDisplay>(null, false).gameObject,
+                Part<HUDManager>(null, false).gameObject,
+                Part<SingleJoystick>(j => j.gameObject.AddComponent<SingleJoystickTouchController>(), false).gameObject,
+                Part<DebugPanel>(d => Drop(d.currentPlayer), false).gameObject,
             };
             EngineHost.RegisterScene("PlayScene", () =>
             {
@@ -543,7 +588,7 @@ namespace CAcid.Tests
         }
 
         /// <summary>Drops the bare child that Part made for a field the scene fills with a part of its own.</summary>
-        static void Drop(Component bare)
+        public static void Drop(Component bare)
         {
             UnityEngine.Object.DestroyImmediate(bare.gameObject);
         }
