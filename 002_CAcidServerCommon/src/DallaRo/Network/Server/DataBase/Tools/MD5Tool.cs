@@ -11,8 +11,9 @@ namespace DallaRo.Network.Server.DataBase.Tools
             //把字符串生成 byte数组
             byte[] bytes = UTF8Encoding.UTF8.GetBytes(str);
 
-            MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] result = md5.ComputeHash(bytes);
+            byte[] result;
+            using (MD5 md5 = new MD5CryptoServiceProvider())
+                result = md5.ComputeHash(bytes);
             return BitConverter.ToString(result).Replace("-", "");
         }
     }
