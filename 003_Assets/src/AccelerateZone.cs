@@ -25,7 +25,6 @@ public class AccelerateZone : ComponentBase
       {
         mRuntimeEffectCollider = transform.Find("RuntimeEffectCollider").GetComponent<BoxCollider2D>();
         mRuntimeEffectCollider.gameObject.GetComponent<CollisionChecker2D>().TriggerEnter2D += OnEnterEffect;
-        mRuntimeEffectCollider.gameObject.GetComponent<CollisionChecker2D>().TriggerExit2D += OnEnterEffect;
       }
       return mRuntimeEffectCollider;
     }
