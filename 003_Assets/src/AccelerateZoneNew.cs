@@ -94,6 +94,11 @@ public class AccelerateZoneNew : ComponentBase
 
     void FixedUpdate()
     {
+        if (!startRun)
+        {
+            return;
+        }
+
         if (ready)
         {
             return;
@@ -210,7 +215,7 @@ public class AccelerateZoneNew : ComponentBase
         {
             if (m_ActiveCDTimeSlider == null)
             {
-                m_ActiveCDTimeSlider = CommonTools.CreateSlider("供给间隔", Vector3.zero, 3, 8, ActiveCD, customUiController.GetRectTransform());
+                m_ActiveCDTimeSlider = CommonTools.CreateSlider("供给间隔", new Vector3(0, -25, 0), 3, 8, ActiveCD, customUiController.GetRectTransform());
                 m_ActiveCDTimeSlider.displayStyle = SliderDisplayStyle.Decimal;
                 m_ActiveCDTimeSlider.onValueChanged.AddListener((v) =>
                 {
