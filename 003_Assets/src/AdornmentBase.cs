@@ -187,6 +187,8 @@ public class AdornmentBase : ComponentBase
     {
         base.Stop();
 
+        CancelInvoke("DoRandomIdle");
+
         if (runtimeCollider != null)
         {
             mainCollider.enabled = true;
