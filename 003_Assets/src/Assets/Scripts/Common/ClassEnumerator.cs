@@ -26,7 +26,14 @@ namespace Assets.Scripts.Common
                         for (int i = 0; i < asses.Length; i++)
                         {
                             Assembly ass = asses[i];
-                            CheckInAssembly(ass, bIgnoreAbstract, bInheritAttribute);
+                            try
+                            {
+                                CheckInAssembly(ass, bIgnoreAbstract, bInheritAttribute);
+                            }
+                            catch (Exception assEx)
+                            {
+                                Debug.LogError("Error in enumerate classes :" + assEx.Message);
+                            }
                         }
                     }
                 }
