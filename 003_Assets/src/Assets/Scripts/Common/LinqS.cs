@@ -43,7 +43,7 @@ namespace Assets.Scripts.Common
                 return null;
             }
 
-            string[] OutStringArray = new string[InCount];
+            string[] OutStringArray = new string[Math.Min(InCount, InStringArray.Length)];
             for (int i = 0; i < InCount && i < InStringArray.Length; i++)
             {
                 OutStringArray[i] = InStringArray[i];
