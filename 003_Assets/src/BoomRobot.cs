@@ -446,6 +446,7 @@ public class BoomRobot : PatrolComponentBase
     public override JsonData WriteToJsonData()
     {
         JsonData mObjEntiy = base.WriteToJsonData();
+        mObjEntiy["canRespawn"] = canRespawn;
 
         return mObjEntiy;
     }
