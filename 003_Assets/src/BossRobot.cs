@@ -403,7 +403,7 @@ public class BossRobot : ComponentBase
 
                 #region 追踪玩家
 
-                m_TargetDirection = CurrentTarget.transform.position - transform.position;
+                m_TargetDirection = CurrentTarget ? CurrentTarget.transform.position - transform.position : m_TargetDirection;
                 bool tooFar = (m_TargetDirection).sqrMagnitude >= GetRealWatchRange() * GetRealWatchRange() * 1.5f * 1.5f;
 
                 if (CurrentTarget &&
