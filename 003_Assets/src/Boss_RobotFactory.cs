@@ -189,7 +189,7 @@ public class Boss_RobotFactory : ComponentBase
         {
             if (m_RectWidthSlider == null)
             {
-                m_RectWidthSlider = CommonTools.CreateSlider("宽", new Vector3(0f, -75f, 0f), 1f, 10f, RectWidth, customUiController.GetRectTransform());
+                m_RectWidthSlider = CommonTools.CreateSlider("宽", new Vector3(0f, -50f, 0f), 1f, 10f, RectWidth, customUiController.GetRectTransform());
                 m_RectWidthSlider.displayStyle = SliderDisplayStyle.Decimal;
                 m_RectWidthSlider.onValueChanged.AddListener((float v) =>
                 {
