@@ -227,6 +227,7 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
         Debug.Log("OnStartClient");
 
         isStartClient = true;
+        m_KickedFlag = false;
 
         //add local GameManager and ChatRoomManager if isServer
         if (NetworkServer.active)
@@ -402,8 +403,8 @@ public class CAGameLobbyManager : AdvanceNetworkLobbyManager
         {
             if (!m_KickedFlag)
             {
-                if(GameManager.instance.currentGameState == GameManager.GamingState.GameWin
-                    || GameManager.instance.currentGameState == GameManager.GamingState.GameLost)
+                if(GameManager.instance != null && (GameManager.instance.currentGameState == GameManager.GamingState.GameWin
+                    || GameManager.instance.currentGameState == GameManager.GamingState.GameLost))
                 {
                     //游戏结束后再退出不弹框
                     StopClientAll();

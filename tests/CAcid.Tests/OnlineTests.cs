@@ -203,13 +203,11 @@ namespace CAcid.Tests
             Online.Until(() => LobbyChatClient.instance.publicIP == "127.0.0.1");
             shown.toggle.isOn = true;
             // while the room's game server doesn't answer, the join fails and the lobby handles the disconnect
-            var logged = new List<string>();
-            Application.LogCallback log = (text, stack, type) => logged.Add(stack);
-            Application.logMessageReceived += log;
             page.joinOnlineGameBtn.onClick.Invoke();
             EngineHost.StepFrames(3);
-            Application.logMessageReceived -= log;
-            Assert.Contains(logged, stack => stack.Contains("CAGameLobbyManager.OnClientDisconnect"));
+            var hint = UnityEngine.Object.FindObjectOfType<MessageBox>();
+            Assert.Equal(L10NManager.instance["ui_hint_disconnectfromhost"], hint.contentLabel.text);
+            hint.okButton.onClick.Invoke();
             NetworkServer.Listen(lobby.networkPort);
             page.joinOnlineGameBtn.onClick.Invoke();
             Online.Until(() => GameRoomPage.instance.gameObject.activeSelf);
