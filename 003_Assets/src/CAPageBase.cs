@@ -116,6 +116,8 @@ public class CAPageBase : MonoBehaviour
     {
         if (isIn)
         {
+            canvasGroup.interactable = true;
+            canvasGroup.blocksRaycasts = true;
             gameObject.SetActive(true);
             canvasGroup.alpha = 0;
             canvasGroup.DOFade(1, .25f).OnComplete(() =>
