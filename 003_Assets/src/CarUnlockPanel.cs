@@ -245,8 +245,8 @@ public class CarUnlockPanel : FullScreenDialogBase
             m_CarItems.Add(carItem);
         }
 
-        m_CarItems[SaveManager.instance.currentSave.currentSelectPlayerIndex].toggle.isOn = true;
         m_CarItems[0].isLocked = false;
+        m_CarItems[SaveManager.instance.currentSave.currentSelectPlayerIndex].toggle.isOn = true;
         m_SelectButton.onClick.AddListener(OnSelectCar);
 
         CollectionManager.OnCollectionCountChange += CollectionManager_OnCollectionCountChange;
@@ -314,6 +314,7 @@ public class CarUnlockPanel : FullScreenDialogBase
     private void OnDestroy()
     {
         GameDataManager.OnGameDataChange -= GameDataManager_OnGameDataChange;
+        CollectionManager.OnCollectionCountChange -= CollectionManager_OnCollectionCountChange;
     }
 
     public override void Show()
