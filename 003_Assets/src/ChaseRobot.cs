@@ -165,13 +165,14 @@ public class ChaseRobot : ComponentBase
     }
 
     private int m_UpdateRate = 6;
+    private int m_FixedStepCount;
     void FixedUpdate()
     {
         if (CheckCanUpdate())
         {
             UpdateMovement();
             UpdateAnimator();
-            if (Time.frameCount % m_UpdateRate == 0)
+            if (++m_FixedStepCount % m_UpdateRate == 0)
             {
                 //此处 无法触发trigger事件 因为在FixupdateAimator里动态修改碰撞器层会进入不正确的事件
                 UpdateChaseState();
@@ -181,7 +182,7 @@ public class ChaseRobot : ComponentBase
 
     void UpdateMovement()
     {
-        if (m_CurrentState == ChaseState.Chase)
+        if (m_CurrentState == ChaseState.Chase && m_Target != null)
         {
             m_TargetDirection = m_Target.position - transform.position;
 
