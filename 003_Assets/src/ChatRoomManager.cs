@@ -99,7 +99,7 @@ public class ChatRoomManager : NetworkBehaviour
 
     public void SendSystemMsg(string msgBody)
     {
-        Send(string.Empty, ChatType.System, msgBody);
+        SendByServer(string.Empty, ChatType.System, msgBody);
     }
 
     public void SendHintMsg(string msgBody)
