@@ -60,15 +60,15 @@ public class CircleProgressBar : MonoBehaviour
 
             m_Value2 = Mathf.Clamp01(m_Value2);
             progressImage2.fillAmount = m_Value2;
-            progressLabel.enabled = m_Value2 == 0 ? false : true;
+            progressLabel.enabled = m_Value == 0 ? false : true;
 
             switch (valueDisplayMode)
             {
                 case ValueLabelDisplayMode.Percentage:
-                    progressLabel.text = m_Value2.ToString("P0");
+                    progressLabel.text = m_Value.ToString("P0");
                     break;
                 case ValueLabelDisplayMode.Decimal:
-                    progressLabel.text = m_Value2.ToString("F2");
+                    progressLabel.text = m_Value.ToString("F2");
                     break;
             }
         }
