@@ -32,7 +32,7 @@ public class ColorAdjustByLightSource : MonoBehaviour
             return;
         }
         m_Distance = Vector2.Distance(lightSource.position, transform.position);
-        m_Ratio = m_K * m_Distance + m_B;
+        m_Ratio = Mathf.Max(m_K * m_Distance + m_B, minLightness);
         m_TargetImage.color = new Color(m_Ratio, m_Ratio, m_Ratio);
     }
 }
