@@ -8,6 +8,7 @@ public class ComponentArea : ComponentBase {
     [SerializeField]
     private Color m_InitColor;
     private List<ComponentBase> m_Components = new List<ComponentBase>();
+    private Coroutine m_RunCoroutine;
 
     public float width {
         get { return transform.localScale.x; }
@@ -47,7 +48,7 @@ public class ComponentArea : ComponentBase {
         if (!isRun) {
             return;
         }
-        StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.2f, () => {
+        m_RunCoroutine = StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.2f, () => {
             foreach (var item in m_Components) {
                 if(item != null) {
                     item.isPause = false;
@@ -70,6 +71,10 @@ public class ComponentArea : ComponentBase {
     public void PauseComps() {
         if (!isRun) {
             return;
+        }
+        if (m_RunCoroutine != null) {
+            StopCoroutine(m_RunCoroutine);
+            m_RunCoroutine = null;
         }
         foreach (var item in m_Components) {
             if (item != null) {
@@ -177,6 +182,11 @@ public class ComponentArea : ComponentBase {
     private void OnDestroy() {
         if (GameConfig.gameMode == GameMode.MapEditing) {
             ComponentPicker.instance.RemoveComponentArea(this);
+            foreach (var item in m_Components) {
+                if (item != null) {
+                    item.isInComponentArea = false;
+                }
+            }
         }
         Messenger.RemoveListener(StoryEvent.Event_GameStart.ToString(), AfterMapRun);
     }
