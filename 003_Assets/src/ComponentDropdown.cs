@@ -31,6 +31,11 @@ public class ComponentDropdown : Dropdown
         {
             LoadMapComponentData();
         }
+        else
+        {
+            options.Clear();
+            options.Add(DefaultOptionData);
+        }
         RefreshShownValue();
         Show();
     }
