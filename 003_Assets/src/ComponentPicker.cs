@@ -108,9 +108,12 @@ public class ComponentPicker : TogglePickerBase
                     item = Instantiate(toggleItemPrefab, adornmentScrollView.content.transform);
                 item.transform.localScale = Vector3.one;
                 ToggleItemBase tog = item.GetComponent<ToggleItemBase>();
-                ComponentBase componentBase = info.componentPrefab.GetComponent<ComponentBase>();
-                tog.icon = componentBase.spriteRenderer.sprite;
-                tog.iconColor = componentBase.spriteRenderer.color;
+                ComponentBase componentBase = info.componentPrefab != null ? info.componentPrefab.GetComponent<ComponentBase>() : null;
+                if (componentBase != null)
+                {
+                    tog.icon = componentBase.spriteRenderer.sprite;
+                    tog.iconColor = componentBase.spriteRenderer.color;
+                }
                 tog.itemName = info.nameKey;
                 tog.hintTitle = info.nameKey;
                 tog.hintContent = info.descKey;
@@ -157,15 +160,22 @@ public class ComponentPicker : TogglePickerBase
     {
         SqliteConnector connector = SqliteConnector.DBGameConfig;
         Mono.Data.Sqlite.SqliteDataReader data = connector.ReadFullTable("ComponentInfoList");
-        while (data.Read())
+        try
         {
-            string id = data.GetString(0);
-            string nameKey = data.GetString(1);
-            string descKey = data.GetString(2);
-            int price = data.GetInt16(3);
-            bool isAdornment = data.GetBoolean(4);
-            ComponentInfo info = new ComponentInfo(id, nameKey, descKey, price, isAdornment);
-            m_AllComponentInfos.Add(info);
+            while (data.Read())
+            {
+                string id = data.GetString(0);
+                string nameKey = data.GetString(1);
+                string descKey = data.GetString(2);
+                int price = data.GetInt16(3);
+                bool isAdornment = data.GetBoolean(4);
+                ComponentInfo info = new ComponentInfo(id, nameKey, descKey, price, isAdornment);
+                m_AllComponentInfos.Add(info);
+            }
+        }
+        finally
+        {
+            data.Close();
         }
     }
     public override void Clean()
@@ -193,7 +203,7 @@ public class ComponentPicker : TogglePickerBase
         else
             t = -1;
         float newY = ((int)(temp.y / gridSize) + t) * gridSize
-            + 0.10666666f * (MapCreater.instance.mapGridSize.height % 2 + 1);
+            + 0.10666666f * (MapCreater.instance.mapGridSize.width % 2 + 1);
         vector3 = new Vector3(newX, newY, temp.z);
         return vector3;
     }
