@@ -257,8 +257,8 @@ public class ConfigFileReader
         try
         {
             // Save rewrites the whole file with '=' whatever separator was used, drops comment
-            // lines, and ignores any exception.
-            using (var reader = new StreamWriter(filePath))
+            // lines, and rethrows any exception as a plain Exception.
+            using (var reader = new StreamWriter(filePath, false, this.encoding == DEFAULT_ENCODING ? new UTF8Encoding(false) : this.encoding))
             {
                 foreach (var pair in m_KeyValueDictionary)
                 {
@@ -266,6 +266,9 @@ public class ConfigFileReader
                 }
             }
         }
-        catch { }
+        catch (Exception ex)
+        {
+            throw new Exception("Save file error:" + ex.Message);
+        }
     }
 }
