@@ -36,7 +36,16 @@ public class EditorSet2thPlayerModel : EditorActionModelBase
         //具备CharacterId作为初始数据
         if (characterIdTemp >= 0)
         {
-            targetType.value = characterIdTemp;
+            int index = 0;
+            foreach (var characterModel in CharacterManager.instance.AllCharacterModels)
+            {
+                if (characterModel.ID == characterIdTemp)
+                {
+                    targetType.value = index;
+                    break;
+                }
+                index++;
+            }
         }
         UsefulSet = true;
         UpdateDescribe();
