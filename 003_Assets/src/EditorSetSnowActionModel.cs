@@ -7,7 +7,8 @@ public class EditorSetSnowActionModel : EditorActionModelBase {
 
     public void CheckUsefulSet()
     {
-        if (string.IsNullOrEmpty(m_SnowPowerInput.text))
+        int parsedPower;
+        if (!int.TryParse(m_SnowPowerInput.text, out parsedPower))
         {
             UsefulSet = false;
         }
