@@ -8,7 +8,8 @@ public class EditorSetWindActionModel : EditorActionModelBase {
 
     public void CheckUsefulSet()
     {
-        if (string.IsNullOrEmpty(WindAngleInput.text) || string.IsNullOrEmpty(WindPowerInput.text))
+        float parsed;
+        if (!float.TryParse(WindAngleInput.text, out parsed) || !float.TryParse(WindPowerInput.text, out parsed))
         {
             UsefulSet = false;
         }
