@@ -74,6 +74,7 @@ public class FullScreenDialogBase : MonoBehaviour{
 		this.background.alpha = 0;
 		this.m_WindowCG.alpha = 0;
 
+		this.background.DOKill();
 		this.background.DOFade(1f, fadeTime).SetDelay(delay).SetUpdate(true);
 		this.m_WindowCG.gameObject.SetActive(true);
 		this.isShow = true;
@@ -82,7 +83,7 @@ public class FullScreenDialogBase : MonoBehaviour{
 			this.m_WindowCG.DOKill();
 			if(this.useOffsetAnimation){
 				this.m_WindowRect.anchoredPosition = new Vector2(this.offset, 0);
-				this.m_WindowRect.DOAnchorPosX(0, this.animateTime);
+				this.m_WindowRect.DOAnchorPosX(0, this.animateTime).SetDelay(delay).SetUpdate(true);
 			}
 			this.m_WindowCG.DOFade(1f, this.animateTime).SetDelay(delay).OnComplete(() => {
 				this.m_WindowCG.blocksRaycasts = true;
