@@ -28,6 +28,7 @@ public class FullScreenMask : MonoBehaviour, IPointerClickHandler {
 	}
 
 	public void FadeIn(TweenCallback onComplete = null, float duration = 0.25f) {
+		m_CanvasGroup.DOKill(true);
 		gameObject.SetActive(true);
 
 		m_CanvasGroup.alpha = 0;
