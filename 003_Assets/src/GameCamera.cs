@@ -360,7 +360,6 @@ public class GameCamera : MonoBehaviour {
 
   public void SetSaturation(float value) {
     DOTween.To(() => m_CCCComp.saturation, (x) => m_CCCComp.saturation = x, value, 0.25f);
-    m_CCCComp.saturation = value;
   }
 
   #endregion
