@@ -157,7 +157,7 @@ public class GameConfig
 
 			// Builds a fresh list on every access, one ChangeLog per row in read order. Columns
 			// are read by position: version code, release date, info.
-			SqliteDataReader reader = SqliteConnector.DBGameConfig.ReadFullTable ("ChangeLogList");
+			using (SqliteDataReader reader = SqliteConnector.DBGameConfig.ReadFullTable ("ChangeLogList"))
 			while (reader.Read()) {
 				// A row whose read throws SqliteException is logged and skipped, so the list can
 				// be shorter than the table.
