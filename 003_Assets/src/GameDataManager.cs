@@ -81,7 +81,8 @@ public class GameDataManager : MonoBehaviour {
                     HttpMessage msg = JsonUtility.FromJson<HttpMessage>(response);
                     if (msg != null) {
                         Debug.Log(msg.message);
-                        currentGameData = JsonUtility.FromJson<GameData>(msg.data);
+                        if (msg.status == 1)
+                            currentGameData = JsonUtility.FromJson<GameData>(msg.data);
                     }
                 } else {
                     Debug.LogError(error);
