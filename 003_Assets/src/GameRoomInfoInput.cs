@@ -63,7 +63,8 @@ public class GameRoomInfoInput : MonoBehaviour {
                 return;
             }
 
-            if (mapFilePicker.currentMapPackInfo.packType == MapPackType.Elite
+            if (mapFilePicker.currentMapPackInfo != null
+                && mapFilePicker.currentMapPackInfo.packType == MapPackType.Elite
                 && !mapFilePicker.currentMapPackInfo.CheckEliteLockState()) {
                 MessageBox.ShowHint("提示", "请先通关普通模式再来尝试挑战模式哦~", null);
                 return;
