@@ -129,7 +129,10 @@ public class GameScoreTempFormPanel : FullScreenDialogBase
         gameUsetTimeText.text = TelvaTix.GetTimeBySecond((int)GameManager.instance.gameTimeSeconds);
 
         mapPackNameText.text = MapPackInfo.CurrentMapPackInfo.displayPackName;
-        mapPackProgress.text = L10NManager.instance["ui_label_stage"] + ":" + modelList[0].completeMapCount + "/" + GameConfig.GetNeedCompleteMapCount(null);
+        if (modelList.Count > 0)
+        {
+            mapPackProgress.text = L10NManager.instance["ui_label_stage"] + ":" + modelList[0].completeMapCount + "/" + GameConfig.GetNeedCompleteMapCount(null);
+        }
         if (MapPackInfo.CurrentMapPackInfo.packType == MapPackType.Elite)
         {
             mapModeText.text = L10NManager.instance["ui_button_ChallengeMode"];
@@ -162,8 +165,18 @@ public class GameScoreTempFormPanel : FullScreenDialogBase
             foreach (var model in modelList)
             {
                 ++i;
+                if (i > playerScoreItemList.Count)
+                {
+                    var go = Instantiate(playerGameScoreModelItemPrefab, content, false);
+                    playerScoreItemList.Add(go.GetComponent<PlayerTempGameScoreItemUI>());
+                }
                 var item = playerScoreItemList[i - 1];
+                item.gameObject.SetActive(true);
                 item.UpdateShow(i, model);
+            }
+            for (int j = i; j < playerScoreItemList.Count; j++)
+            {
+                playerScoreItemList[j].gameObject.SetActive(false);
             }
         }
     }
