@@ -63,6 +63,8 @@ public class GlobalLoadingPage : MonoBehaviour {
     public void Hide(float delay = 0 ,System.Action callback = null)
     {
         if(delay == 0){
+            if (null != callback)
+                callback();
             window.SetActive(false);
             isShow = false;
         }else{
