@@ -33,7 +33,7 @@ public class HintWindow : MonoBehaviour {
 	private Text titleLabel;
 	private Text contentLabel;
 
-	void OnDestory() {
+	void OnDestroy() {
 		mInstance = null;
 	}
 
