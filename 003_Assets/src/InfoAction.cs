@@ -56,7 +56,12 @@ public class InfoAction : ActionBase {
 
     public override void StopAction() {
         base.StopAction();
-        StoryInfoManagerPanel.instance.SetInfoPanelShow(false, 0.1f);
+        if (StoryInfoManagerPanel.instance) {
+            StoryInfoManagerPanel.instance.SetInfoPanelShow(false, 0.1f);
+        }
+        else {
+            Debug.LogError("StoryInfoManagerPanel 不存在于当前场景");
+        }
     }
 
     public override void EndAction() {
@@ -65,7 +70,9 @@ public class InfoAction : ActionBase {
 
     public override void StartAction() {
         base.StartAction();
-        StoryInfoManagerPanel.instance.SetInfoPanelShow(true, 0);
+        if (StoryInfoManagerPanel.instance) {
+            StoryInfoManagerPanel.instance.SetInfoPanelShow(true, 0);
+        }
     }
 
     public override void SetDefaultParameters() {
