@@ -123,6 +123,7 @@ public class LANBroadcastCenter
         catch (System.Exception ex)
         {
             Debug.Log(ex.Message);
+            return;
         }
 
         if (m_ReceivedObjCallback != null)
