@@ -187,7 +187,9 @@ public class LevelManager : MonoBehaviour
             if (nextItem.model.isLocked)
             {
                 SaveManagerMobile.instance.currentSave.unlockedLevelID = nextItem.model.ID;
-                nextItem.model.isLocked = false;
+                LevelInfo info = nextItem.model;
+                info.isLocked = false;
+                nextItem.model = info;
             }
         }
     }
