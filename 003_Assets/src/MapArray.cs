@@ -40,7 +40,7 @@ public class MapArray : MonoBehaviour
                 }
                 else
                 {
-                    MazeItem_Rote[j, MazeItem_Rote.GetLength(0) - 1 - i] = MazeItem[i, j];
+                    MazeItem_Rote[j, MazeItem_Rote.GetLength(1) - 1 - i] = MazeItem[i, j];
                 }
             }
         }
@@ -68,13 +68,13 @@ public class MapArray : MonoBehaviour
     public void SetMazeItem()
     {
         print("Parsing MazeItem...");
-        MazeItem = new int[MapCreater.instance.mapGridSize.height, MapCreater.instance.mapGridSize.width];
+        MazeItem = new int[MapCreater.instance.mapGridSize.width, MapCreater.instance.mapGridSize.height];
 
         string hidden = string.Empty;
 
-        for (int i = 0; i < MapCreater.instance.mapGridSize.height; i++)
+        for (int i = 0; i < MapCreater.instance.mapGridSize.width; i++)
         {
-            for (int j = 0; j < MapCreater.instance.mapGridSize.width; j++)
+            for (int j = 0; j < MapCreater.instance.mapGridSize.height; j++)
             {
                 TerrainGrid terrain = MapCreater.instance.allTerrainGrids[i, j];
                 if (terrain.effect == TerrainEffect.Abyss ||
