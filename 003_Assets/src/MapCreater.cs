@@ -877,7 +877,7 @@ public partial class MapCreater : MonoBehaviour
 
         mapInitProgress = 100;
 
-        if (isModified)        //非新版本地图，数据格式与新版本地图数据格式略有区别，需要重新保存成新格式
+        if (isModified && fileType != MapFileType.Resources)        //非新版本地图，数据格式与新版本地图数据格式略有区别，需要重新保存成新格式
         {
             string modifiedMapData = JsonMapper.ToJson(mapData);
             string savePath = filePath;
@@ -1103,6 +1103,10 @@ public partial class MapCreater : MonoBehaviour
                     TerrainGrid grid = null;
                     int currentTerrain = TerrainPicker.instance.currentTerrain.layer;
                     Location location = PositionToGridLocation(CursorController.instance.currentWorldPos);
+                    if (location.x >= mapGridSize.width || location.y >= mapGridSize.height)
+                    {
+                        break;
+                    }
 
                     switch (currentTerrain)
                     {
