@@ -362,10 +362,11 @@ public class MapPackInfo
         {
             //同步该地图包的进度
             isSyncData = true;
+            int _pendingCount = 2;
 
             new MapPackRequestSendHandle().DownloadMapPackExtraInfo(GUID, 0, delegate (PlayerMapInfo info)
             {
-                isSyncData = false;
+                isSyncData = --_pendingCount > 0;
                 if (info == null)
                 {
                     UnityEngine.Debug.Log("没有信息");
@@ -390,7 +391,7 @@ public class MapPackInfo
 
             new MapPackRequestSendHandle().DownloadMapPackExtraInfo(GUID, 1, delegate (PlayerMapInfo info)
             {
-                isSyncData = false;
+                isSyncData = --_pendingCount > 0;
                 if (info == null)
                 {
                     UnityEngine.Debug.Log("没有信息");
