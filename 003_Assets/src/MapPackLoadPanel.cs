@@ -144,5 +144,10 @@ public class MapPackLoadPanel : MonoBehaviour
             noMapPackLabel.SetActive(false);
             toggles[0].isOn = true;
         }
+        else
+        {
+            noMapPackLabel.SetActive(true);
+            currentMapPackInfo = null;
+        }
     }
 }
