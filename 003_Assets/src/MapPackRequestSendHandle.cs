@@ -35,7 +35,7 @@ public class MapPackRequestSendHandle
             null,
             "GET",
             delegate (bool succeed,string str) {
-                ReturnMessage backMessage =LitJson.JsonMapper.ToObject<ReturnMessage>(str);
+                ReturnMessage backMessage = succeed ? LitJson.JsonMapper.ToObject<ReturnMessage>(str) : null;
                 if (succeed)
                 {
                     if(backMessage!=null && backMessage.IsSuccess)
