@@ -21,6 +21,7 @@ public class MessageBox : MonoBehaviour {
     /// Holds the child named "Window" once the window property has looked it up.
     /// </summary>
     private Transform mWindow;
+    private bool mHiding;
     // 显示出来 type：类型；title：标题；content内容；okAction 点击确定后会执行的事件
     public static void Show(MBType type, string title, string content, UnityAction okAction, UnityAction cancelAction)
     {
@@ -97,6 +98,11 @@ public class MessageBox : MonoBehaviour {
     // 让窗体消失动画,并销毁提示框
     protected void Hide(UnityAction hideAction = null)
     {
+        if (mHiding)
+        {
+            return;
+        }
+        mHiding = true;
         // The action runs only once the window has shrunk to zero, not at the moment of the click.
         BouceOut(delegate {
             if(hideAction != null)
