@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -10,6 +12,8 @@ public class MobileFloor : PatrolComponentBase
     private CollisionChecker2D m_CC2D;
 
     private PlayerAction m_TempPlayer;
+
+    private Dictionary<PlayerAction, Coroutine> m_LeaveRoutines = new Dictionary<PlayerAction, Coroutine>();
 
     CustomSlider m_StayTimeSlider;
 
@@ -27,11 +31,16 @@ public class MobileFloor : PatrolComponentBase
     {
         if (sender.name == "Head")
         {
-            CancelInvoke("OnLeaveFloor");
             PlayerAction playerAction = sender.GetComponentInParent<PlayerAction>();
             if (playerAction == null)
             {
                 return;
+            }
+            Coroutine pendingLeave;
+            if (m_LeaveRoutines.TryGetValue(playerAction, out pendingLeave))
+            {
+                StopCoroutine(pendingLeave);
+                m_LeaveRoutines.Remove(playerAction);
             }
             playerAction.effectedByTerrain = false;
             playerAction.CancelInvoke("AbyssDetect");
@@ -51,8 +60,12 @@ public class MobileFloor : PatrolComponentBase
         {
             m_TempPlayer = sender.GetComponentInParent<PlayerAction>();
 
-            CancelInvoke("OnLeaveFloor");
-            Invoke("OnLeaveFloor", 0.02f);
+            Coroutine pendingLeave;
+            if (m_LeaveRoutines.TryGetValue(m_TempPlayer, out pendingLeave))
+            {
+                StopCoroutine(pendingLeave);
+            }
+            m_LeaveRoutines[m_TempPlayer] = StartCoroutine(LeaveFloorAfterDelay(m_TempPlayer));
         }
     }
 
@@ -87,6 +100,14 @@ public class MobileFloor : PatrolComponentBase
     public override void Stop()
     {
         base.Stop();
+    }
+
+    private IEnumerator LeaveFloorAfterDelay(PlayerAction player)
+    {
+        yield return new WaitForSeconds(0.02f);
+        m_LeaveRoutines.Remove(player);
+        m_TempPlayer = player;
+        OnLeaveFloor();
     }
 
     void OnLeaveFloor()
