@@ -16,6 +16,8 @@ public class MobileFloorEx : PatrolComponentBase
 
     private PlayerAction m_TempPlayer;
 
+    private Dictionary<PlayerAction, Coroutine> m_LeaveFloorCoroutines = new Dictionary<PlayerAction, Coroutine>();
+
     CustomSlider m_StayTimeSlider;
 
     Dropdown m_ComponentTypeDropdown;
@@ -50,11 +52,16 @@ public class MobileFloorEx : PatrolComponentBase
     {
         if (sender.name == "Head")
         {
-            CancelInvoke("OnLeaveFloor");
             PlayerAction playerAction = sender.GetComponentInParent<PlayerAction>();
             if (playerAction == null)
             {
                 return;
+            }
+            Coroutine pendingLeave;
+            if (m_LeaveFloorCoroutines.TryGetValue(playerAction, out pendingLeave))
+            {
+                StopCoroutine(pendingLeave);
+                m_LeaveFloorCoroutines.Remove(playerAction);
             }
             playerAction.effectedByTerrain = false;
             playerAction.CancelInvoke("AbyssDetect");
@@ -72,10 +79,19 @@ public class MobileFloorEx : PatrolComponentBase
     {
         if (sender.name == "Head")
         {
-            m_TempPlayer = sender.GetComponentInParent<PlayerAction>();
+            PlayerAction leavingPlayer = sender.GetComponentInParent<PlayerAction>();
 
-            CancelInvoke("OnLeaveFloor");
-            Invoke("OnLeaveFloor", 0.02f);
+            Coroutine pendingLeave;
+            if (m_LeaveFloorCoroutines.TryGetValue(leavingPlayer, out pendingLeave))
+            {
+                StopCoroutine(pendingLeave);
+            }
+            m_LeaveFloorCoroutines[leavingPlayer] = StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.02f, () =>
+            {
+                m_LeaveFloorCoroutines.Remove(leavingPlayer);
+                m_TempPlayer = leavingPlayer;
+                OnLeaveFloor();
+            }));
         }
     }
 
