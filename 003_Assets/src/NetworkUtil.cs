@@ -43,7 +43,7 @@ public class NetworkUtil
     /// <returns></returns>
     public static bool IsValidIP(string ip)
     {
-        Regex regex = new Regex(@"((?:(?:25[0-5]|2[0-4]\d|((1\d{2})|([1-9]?\d)))\.){3}(?:25[0-5]|2[0-4]\d|((1\d{2})|([1-9]?\d))))");
+        Regex regex = new Regex(@"^((?:(?:25[0-5]|2[0-4]\d|((1\d{2})|([1-9]?\d)))\.){3}(?:25[0-5]|2[0-4]\d|((1\d{2})|([1-9]?\d))))\z");
         return regex.IsMatch(ip);
     }
 
