@@ -11,7 +11,7 @@ public class NewLaserTurret : Trap
     {
         get
         {
-            return m_Laser.size.x;
+            return m_Laser.size.x / 1.2f;
         }
         set
         {
