@@ -240,6 +240,14 @@ public class OnlineGamePage : CAPageBase
         ShowNatType(obj);
     }
 
+    void OnDestroy()
+    {
+        NatTypeTester.OnObtainNatType -= NatTypeTester_OnObtainNatType;
+        LobbyChatClient.instance.Connected -= instance_Connected;
+        LobbyChatClient.instance.Error -= instance_Error;
+        LobbyChatClient.instance.Disconnected -= instance_Disconnected;
+    }
+
     void OnEnable()
     {
         ShowNatType(NatTypeTester.natType);
