@@ -240,13 +240,12 @@ public class PathFindAgent : MonoBehaviour
                             if (map[newx, newy].G == 0 || tempg < map[newx, newy].G)
                             {
                                 map[newx, newy].G = tempg;    //G为起始点到当前点的距离
+                                map[newx, newy].fatherMode = grids;  //设置父节点
                             }
 
                             map[newx, newy].H = ManHattan(newx, newy); //H为当前点到终结点的距离
 
                             map[newx, newy].F = map[newx, newy].G + map[newx, newy].H;   //总估价
-
-                            map[newx, newy].fatherMode = grids;  //设置父节点
 
 
 
@@ -285,8 +284,8 @@ public class PathFindAgent : MonoBehaviour
         {
             t = path[path.Count - n - 1];
             n++;
+            return t;
         }
-        if (n > path.Count) return Vector3.zero;
-        return t;
+        return Vector3.zero;
     }
 }
