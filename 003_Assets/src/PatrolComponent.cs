@@ -138,7 +138,7 @@ public class PatrolComponentBase : ComponentBase
     }
 
     protected void SyncPosition() {
-        m_NetComponent.DoActionSync((int)PatrolActionType.SyncPostion, string.Format("{0},{1},{2}", m_patrolPathSet.patrolIndex, transform.position.x.ToString("F2"), transform.position.y.ToString("F2")));
+        m_NetComponent.DoActionSync((int)PatrolActionType.SyncPostion, string.Format("{0},{1},{2}", m_patrolPathSet.patrolIndex, transform.position.x.ToString("F2", System.Globalization.CultureInfo.InvariantCulture), transform.position.y.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)));
     }
 
 
@@ -440,8 +440,8 @@ public class PatrolComponentBase : ComponentBase
         if (splits.Length == 3)
         {
             int.TryParse(splits[0], out targetIndex);
-            float.TryParse(splits[1], out xF);
-            float.TryParse(splits[2], out yF);
+            float.TryParse(splits[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out xF);
+            float.TryParse(splits[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out yF);
             if (targetIndex != -1 && m_patrolPathSet)
             {
                 m_patrolPathSet.patrolIndex = targetIndex;
