@@ -49,7 +49,9 @@ public class PatrolPathSet : MonoBehaviour
 	public void LoadPatrolIndexState (int index)
 	{
 		patrolIndex = index;
+		m_stayTimer = 0;
 		transform.position = new Vector3 (PathPointsList [index].x, PathPointsList [index].y, transform.position.z);
+		nextPathPoint = PathPointsList [index];
 	}
 
 	public void LoadPatrolIndexPosition (int index)
@@ -283,6 +285,7 @@ public class PatrolPathSet : MonoBehaviour
 		transform.position = oriPosition;
 		patrolIndex = 0;
 		nextPathPoint = m_PathList [patrolIndex];
+		m_stayTimer = 0;
 		finished = false;
 	}
 
@@ -306,7 +309,8 @@ public class PatrolPathSet : MonoBehaviour
 			transform.position = nextPathPoint;
 
 			//触发控制机关的回调
-			gameObject.GetComponent<PatrolComponentBase> ().OnReachPatrolPoint (patrolIndex);
+			if (m_stayTimer == 0)
+				gameObject.GetComponent<PatrolComponentBase> ().OnReachPatrolPoint (patrolIndex);
 
 			//只有一个点的时候直接结束
 			if (patrolSize == 1) {
