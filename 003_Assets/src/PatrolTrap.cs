@@ -132,6 +132,7 @@ public class PatrolTrap : PatrolComponentBase
         baseJsonData["TrapSize"] = (double)TrapSize;
         baseJsonData["ActiveTrapCD"] = (double)ActiveTrapCD;
         baseJsonData["ActiveTrapLastTime"] = (double)ActiveTrapLastTime;
+        baseJsonData["StartDelay"] = (double)StartDelay;
 
         return baseJsonData;
     }
@@ -140,8 +141,13 @@ public class PatrolTrap : PatrolComponentBase
     {
         base.ConfigWithJsonData(jsonData);
 
-        // Each key must be present and hold a double, as WriteToJsonData writes it.
+        // Each key except StartDelay must be present, and each holds a double, as WriteToJsonData
+        // writes it.
         ActiveTrapCD = (float)((double)jsonData["ActiveTrapCD"]);
+        if (jsonData.Contains("StartDelay"))
+        {
+            StartDelay = (float)((double)jsonData["StartDelay"]);
+        }
         ActiveTrapLastTime = (float)((double)jsonData["ActiveTrapLastTime"]);
         // Assigned through the property so that the transform's scale is actually updated.
         TrapSize = (float)((double)jsonData["TrapSize"]);
