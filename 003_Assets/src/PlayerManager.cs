@@ -119,6 +119,7 @@ public class PlayerManager : MonoBehaviour
         set
         {
             m_PrimaryPlayer = value;
+            if (m_PrimaryPlayer == null) return;
             m_PrimaryPlayer.UpdateCameraStatus(m_PrimaryPlayer.isDead);
             if (!m_PrimaryPlayer.isDead) m_PrimaryPlayer.canControl = true;
             m_PrimaryPlayer.isFocus = true;
