@@ -87,8 +87,8 @@ public class PlayerPicker : MonoBehaviour {
 
     //离开脚下碰撞器
     private void PickColliderOnTriggerExit2D(Collider2D other) {
-        if (!CheckColliderCondition(other)) return;
         ComponentBase component = other.GetComponent<ComponentBase>();
+        if (component == null || !interactiveList.Contains(component)) return;
         interactiveList.Remove(component);
         GetInteractiveTarget();
     }
