@@ -5,6 +5,7 @@ using LitJson;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using System.Globalization;
 
 using Random = UnityEngine.Random;
 public class RandomMoveRobot : ComponentBase
@@ -112,7 +113,7 @@ public class RandomMoveRobot : ComponentBase
             {
                 m_CurrentPos = GetNextMovePoint();
                 MoveToPosition(m_CurrentPos);
-                m_NetComponent.DoActionSync((int)RandomMoveRobotActionType.SyncPosition, $"{m_CurrentPos.x},{m_CurrentPos.y}");
+                m_NetComponent.DoActionSync((int)RandomMoveRobotActionType.SyncPosition, $"{m_CurrentPos.x.ToString(CultureInfo.InvariantCulture)},{m_CurrentPos.y.ToString(CultureInfo.InvariantCulture)}");
             }
         }
         else
@@ -136,7 +137,7 @@ public class RandomMoveRobot : ComponentBase
                 string[] tempArr = parameters.Split(',');
                 if(tempArr.Length == 2)
                 {
-                    m_CurrentPos = new Vector2(float.Parse(tempArr[0]), float.Parse(tempArr[1]));
+                    m_CurrentPos = new Vector2(float.Parse(tempArr[0], CultureInfo.InvariantCulture), float.Parse(tempArr[1], CultureInfo.InvariantCulture));
                     MoveToPosition(m_CurrentPos);
                 }
                 break;
