@@ -4,6 +4,7 @@ using LitJson;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Networking;
+using System.Globalization;
 
 public class RotateLaserRobot : ComponentBase
 {
@@ -105,7 +106,7 @@ public class RotateLaserRobot : ComponentBase
     void SyncRotation()
     {
         if (CheckCanRotate())
-            m_NetComponent.DoActionSync((int)RotateLaserRobotActionType.SyncRotation, $"{m_LaserHeader.eulerAngles.z}");
+            m_NetComponent.DoActionSync((int)RotateLaserRobotActionType.SyncRotation, m_LaserHeader.eulerAngles.z.ToString(CultureInfo.InvariantCulture));
     }
 
     public override void Stop()
@@ -258,7 +259,7 @@ public class RotateLaserRobot : ComponentBase
     {
         base.OnSyncActionCallBack(actionType, parameters);
 
-        m_LaserHeader.eulerAngles = new Vector3(0, 0, float.Parse(parameters));
+        m_LaserHeader.eulerAngles = new Vector3(0, 0, float.Parse(parameters, CultureInfo.InvariantCulture));
 
     }
 }
