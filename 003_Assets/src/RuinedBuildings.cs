@@ -202,7 +202,9 @@ public class RuinedBuildings: AdornmentBase {
 		}
 		set{ 
 			base.isFlip = value;
-			m_ShadowSR.flipX = m_IsFlip;
+			if (m_ShadowSR != null) {
+				m_ShadowSR.flipX = m_IsFlip;
+			}
 		}
 	}
 
