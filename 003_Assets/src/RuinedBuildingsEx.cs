@@ -101,7 +101,9 @@ public  class RuinedBuildingsEx : AdornmentBase {
 		}
 		set{ 
 			base.isFlip = value;
-			m_ShadowSR.flipX = m_IsFlip;
+			if (m_ShadowSR != null) {
+				m_ShadowSR.flipX = m_IsFlip;
+			}
 		}
 	}
 
