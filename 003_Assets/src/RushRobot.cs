@@ -415,11 +415,11 @@ public class RushRobot : ComponentBase
         }
         else if (m_CurrentState == RushRobotState.Back || m_CurrentState == RushRobotState.Walk)
         {
-            m_TargetState = playerAction;
-            if (m_TargetState == null || m_TargetState.playerState == PlayerState.Invincible)
+            if (playerAction.playerState == PlayerState.Invincible)
             {
                 return;
             }
+            m_TargetState = playerAction;
 
             var stop = watchPlayesList.Count <= 0;
             if (stop)
