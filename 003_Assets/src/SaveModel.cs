@@ -53,6 +53,9 @@ public class SaveModel {
         
         Debug.Log("=================Save=================");
 
+        if ((int) Time.timeSinceLevelLoad < lastSavePlayTime) {
+            lastSavePlayTime = 0;
+        }
         SavePlayTime += (int) Time.timeSinceLevelLoad - lastSavePlayTime;
         lastSavePlayTime = (int) Time.timeSinceLevelLoad;
         
