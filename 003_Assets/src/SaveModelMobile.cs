@@ -55,12 +55,13 @@ public class SaveModelMobile
                     case SAVE_VERSION:
                         lastPlayedLevelID = (int) jsonData["lastPlayedLevelID"];
                         unlockedLevelID = (int) jsonData["unlockedLevelID"];
-                        collectionData = jsonData["collectionData"];
+                        collectionData = UnityExtendAPI.Contains(jsonData, "collectionData") ? jsonData["collectionData"] : null;
 
                         var allModels = CollectionManager.instance.AllCollectionModels;
-                        for (int i = 0; i < allModels.Count; i++) {
+                        for (int i = 0; collectionData != null && i < allModels.Count; i++) {
                             var model = allModels[i];
-                            model.CollectionState = (CollectionState) (int) collectionData[model.collectionID.ToString()]["state"];
+                            if (UnityExtendAPI.Contains(collectionData, model.collectionID.ToString()))
+                                model.CollectionState = (CollectionState) (int) collectionData[model.collectionID.ToString()]["state"];
                         }
 
                         break;
@@ -70,6 +71,9 @@ public class SaveModelMobile
                 }
             } catch (JsonException je) {
                 Debug.LogError("存档文件异常：" + je);
+                Reset();
+            } catch (KeyNotFoundException ke) {
+                Debug.LogError("存档文件异常：" + ke);
                 Reset();
             }
         } else {
