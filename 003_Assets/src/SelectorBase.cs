@@ -44,7 +44,7 @@ public abstract class SelectorBase<T> : MonoBehaviour
     public List<T> options
     {
         get { return m_Options; }
-        set { m_Options = value; Mathf.Clamp(defaultIndex, 0, m_Options.Count - 1); index = defaultIndex; }
+        set { m_Options = value; index = Mathf.Clamp(defaultIndex, 0, m_Options.Count - 1); }
     }
 
     public int index
