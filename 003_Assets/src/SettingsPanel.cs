@@ -96,7 +96,7 @@ public class SettingsPanel : FullScreenDialogBase
         optionsName.Add(miniName);
         foreach (var res in Screen.resolutions)
         {
-            if (!m_UsableResolutions.Contains(res))
+            if (!m_UsableResolutions.Any(r => r.width == res.width && r.height == res.height))
             {
                 m_UsableResolutions.Add(res);
                 var theName = res.width + "×" + res.height;
@@ -190,7 +190,6 @@ public class SettingsPanel : FullScreenDialogBase
             fullScreenSwitch.isOn = Screen.fullScreen;
             Hide();
         }
-        Hide();
     }
 
     public override void Cancel()
