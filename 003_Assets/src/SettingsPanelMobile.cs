@@ -69,7 +69,6 @@ public class SettingsPanelMobile : FullScreenDialogBase
             m_LanguageSelector.options.Add(languageNames[i]);
         }
         var currentLanguage = GameSettingsInfo.Current.language;
-        currentLanguage = "zh-CHS";
         if (currentLanguage == "zh-CN")
         {
             currentLanguage = "zh-CHS";
