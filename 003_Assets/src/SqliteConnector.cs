@@ -42,7 +42,7 @@ public class SqliteConnector
                 string originMd5 = CommonTools.GetBytesMD5(stream.bytes);
                 Debug.Log("Copy MD5:" + copyMd5);
                 Debug.Log("Origin MD5:" + originMd5);
-                if (copyMd5 != originMd5)
+                if (copyMd5 != originMd5 && dbName != "EndlessWinter.db")
                 {
                     File.WriteAllBytes(DB_COPY_PATH + dbName, stream.bytes);
                 }
@@ -169,7 +169,10 @@ public class SqliteConnector
     /// <returns></returns>
     public SqliteDataReader InsertValues(string tableName, string[] values)
     {
-        int fieldCount = ReadFullTable(tableName).FieldCount;
+        SqliteDataReader fullTableReader = ReadFullTable(tableName);
+        int fieldCount = fullTableReader.FieldCount;
+        fullTableReader.Close();
+        dbCommand.Dispose();
         if (values.Length != fieldCount)
         {
             throw new SqliteException("values.Length!=fieldCount");
