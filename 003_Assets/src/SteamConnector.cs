@@ -45,7 +45,7 @@ public class SteamConnector : MonoBehaviour {
     /// <param name="response"></param>
     void OnStateChanged(PersonaStateChange_t response) {
         EPersonaChange flags = (EPersonaChange)response.m_nChangeFlags;
-        if (flags != EPersonaChange.k_EPersonaChangeName) {
+        if ((flags & EPersonaChange.k_EPersonaChangeName) == 0) {
             return;
         }
         string newName = SteamFriends.GetPersonaName();
