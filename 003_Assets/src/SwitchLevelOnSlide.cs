@@ -16,14 +16,14 @@ public class SwitchLevelOnSlide : MonoBehaviour, IBeginDragHandler, IDragHandler
         float deltaX = eventData.delta.x;
         if (deltaX >= 0)
         {
-            if (m_MaxDeltaX < deltaX)
+            if (Mathf.Abs(m_MaxDeltaX) < deltaX)
             {
                 m_MaxDeltaX = deltaX;
             }
         }
         else
         {
-            if (m_MaxDeltaX > deltaX)
+            if (-Mathf.Abs(m_MaxDeltaX) > deltaX)
             {
                 m_MaxDeltaX = deltaX;
             }
