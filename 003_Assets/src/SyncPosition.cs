@@ -142,7 +142,7 @@ public class SyncPosition : NetworkBehaviour
         }
         else
         {
-            if (Vector3.Distance(m_TargetTransform.position, m_LastPos) > movementThreshold)
+            if (isServer && Vector3.Distance(m_TargetTransform.position, m_LastPos) > movementThreshold)
             {
                 m_LastPos = m_TargetTransform.position;
                 m_SyncPos = m_TargetTransform.position;
