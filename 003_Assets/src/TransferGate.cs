@@ -330,7 +330,7 @@ public class TransferGate : ComponentBase
     private CustomSlider limitUseSlider{
         get{
             if(m_LimitUseSlider == null){
-                m_LimitUseSlider = CommonTools.CreateSlider("设置限制次数", new Vector3(0, -75, 0), 0f, 10f, 0, customUiController.GetRectTransform());
+                m_LimitUseSlider = CommonTools.CreateSlider("设置限制次数", new Vector3(0, -75, 0), 0f, 10f, m_LimitUseTimes_Save, customUiController.GetRectTransform());
                 m_LimitUseSlider.displayStyle = SliderDisplayStyle.Decimal;
                 m_LimitUseSlider.wholeNumbers = true;
                 m_LimitUseSlider.onValueChanged.AddListener((float v) =>
@@ -361,6 +361,8 @@ public class TransferGate : ComponentBase
     {
         base.OnRemoved ();
         DeAttachEvent();
+        if(m_LineRenderer != null)
+            Destroy(m_LineRenderer.gameObject);
     }
     #endregion
 
