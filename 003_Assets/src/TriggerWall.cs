@@ -38,11 +38,11 @@ public class TriggerWall : ComponentBase
         }
     }
     public void CanThrough(){
-        runtimeCollider.isTrigger = true;
+        canThrough = true;
     }
 
     public void CantThrough(){
-        runtimeCollider.isTrigger = false;
+        canThrough = false;
     }
     #endregion
 
