@@ -102,7 +102,7 @@ public static class UnityExtendAPI  {
 	}
 	public static void SetAllLayer(this GameObject go,int layer) {
 		go.layer = layer;
-		var list = go.transform.GetChildren().ToArray();
+		var list = go.GetComponentsInChildren<Transform>(true);
 		foreach (var t in list) {
 			t.gameObject.layer = layer;
 		}
@@ -131,7 +131,7 @@ public static class UnityExtendAPI  {
 	#region Text
 	/// <param name="value">0 to 1</param>
 	public static void ShowPercentValue(this Text label,float value){
-		label.text = value.ToString ("F0%");
+		label.text = value.ToString ("0%");
 	}
 	#endregion
 	#region Tween
@@ -339,6 +339,7 @@ public static class UnityExtendAPI  {
 		UnityEngine.Object.Destroy(rt);
 
 		byte[] bytes = screenShot.EncodeToJPG (quality);
+		UnityEngine.Object.Destroy(screenShot);
 		File.WriteAllBytes(fileName, bytes );
 		Debug.Log (camera.name +" 截图成功保存至 " + fileName);
 	}
@@ -386,6 +387,7 @@ public static class UnityExtendAPI  {
 		UnityEngine.Object.Destroy(rt);
 
 		byte[] bytes = screenShot.EncodeToJPG (quality);
+		UnityEngine.Object.Destroy(screenShot);
 		File.WriteAllBytes(fileName, bytes );
 		Debug.Log(camera.name +" 截图成功保存至 " + fileName);
 	}
