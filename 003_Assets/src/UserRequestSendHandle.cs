@@ -75,7 +75,7 @@ class UserRequestSendHandle
     public void GetUser(string username,System.Action<User>callback)
     {
         HttpSendManager.instance.GetJsonString(
-            "User/GetUser?username=" + username,
+            "User/GetUser?username=" + System.Uri.EscapeDataString(username),
             delegate(string json)
                 {
                     //若其账户不存在。
@@ -149,7 +149,7 @@ class UserRequestSendHandle
             "POST",
             delegate (bool succeed,string returnMsg) {
                 rec = returnMsg;
-                if (string.IsNullOrEmpty(rec))
+                if (!succeed || string.IsNullOrEmpty(rec))
                 {
                     callBack.Invoke(null);
                     return;
