@@ -1,6 +1,6 @@
 /*
  * Slows any collider named "Head" by adding a slow buff to the BuffManager on its root object,
- * whenever it enters or leaves the child trigger "RuntimeEffectCollider". Run turns that trigger
+ * whenever it enters the child trigger "RuntimeEffectCollider". Run turns that trigger
  * on and Stop turns it off. The size, percentage and duration fields are edited through sliders
  * that are built on first selection, and they are saved to and loaded from JSON.
  */
@@ -28,11 +28,9 @@ public class DecelerationZone : ComponentBase {
 		get {
 			if (mRuntimeEffectCollider == null) {
 				mRuntimeEffectCollider = transform.Find ("RuntimeEffectCollider").GetComponent<BoxCollider2D> ();
-				// These handlers are attached only on the first access, because the getter caches
-				// the collider, so they are never attached twice. Both entering and leaving go to
-				// OnEnterEffect.
+				// This handler is attached only on the first access, because the getter caches
+				// the collider, so it is never attached twice.
 				mRuntimeEffectCollider.gameObject.GetComponent<CollisionChecker2D> ().TriggerEnter2D += OnEnterEffect;
-				mRuntimeEffectCollider.gameObject.GetComponent<CollisionChecker2D> ().TriggerExit2D += OnEnterEffect;
 			}
 			return mRuntimeEffectCollider;
 		}
