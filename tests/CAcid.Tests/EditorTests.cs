@@ -273,6 +273,21 @@ namespace CAcid.Tests
             Assert.Equal(2.5f, copy.Size);
             Assert.Equal(sign.GetComponentID(), copy.GetComponentID());
             Assert.Equal(sign.transform.position, copy.transform.position);
+
+            var turret = (NewLaserTurret)Place(map, "NewLaserTurret", new Vector3(500, 300));
+            Set(turret, "m_Laser", turret.GetComponent<SpriteRenderer>());
+            turret.laserLength = 3f;
+            turret.ConfigWithJsonData(JsonMapper.ToObject(turret.WriteToJsonData().ToJson()));
+            Assert.Equal(3f, turret.laserLength, 3);
+
+            var prefab = Resources.Load<GameObject>("Prefabs/Components/BoomRobot").GetComponent<BoomRobot>();
+            prefab.watchLineRenderer = Node("Watch", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
+            prefab.damRangeLineRenderer = Node("Damage", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D)).GetComponent<LineRenderer>();
+            var boom = (BoomRobot)Place(map, "BoomRobot", new Vector3(500, 200));
+            boom.canRespawn = false;
+            var boomCopy = Object.Instantiate(boom.gameObject).GetComponent<BoomRobot>();
+            boomCopy.ConfigWithJsonData(JsonMapper.ToObject(boom.WriteToJsonData().ToJson()));
+            Assert.False(boomCopy.canRespawn);
         }
 
         static Vector3 ScreenOf(Component c)
