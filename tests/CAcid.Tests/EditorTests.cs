@@ -288,6 +288,12 @@ namespace CAcid.Tests
             var boomCopy = Object.Instantiate(boom.gameObject).GetComponent<BoomRobot>();
             boomCopy.ConfigWithJsonData(JsonMapper.ToObject(boom.WriteToJsonData().ToJson()));
             Assert.False(boomCopy.canRespawn);
+
+            var trap = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Components/PatrolTrap")).GetComponent<PatrolTrap>();
+            var trapCopy = Object.Instantiate(trap.gameObject).GetComponent<PatrolTrap>();
+            trap.StartDelay = 2f;
+            trapCopy.ConfigWithJsonData(JsonMapper.ToObject(trap.WriteToJsonData().ToJson()));
+            Assert.Equal(2f, trapCopy.StartDelay);
         }
 
         static Vector3 ScreenOf(Component c)
