@@ -81,9 +81,8 @@ public class Boss_BCU : PatrolComponentBase
     {
         if (sender.name == "Head")
         {
-            m_TempPlayer = sender.GetComponentInParent<PlayerAction>();
-            CancelInvoke("OnLeaveFloor");
-            Invoke("OnLeaveFloor", 0.02f);
+            PlayerAction leavingPlayer = sender.GetComponentInParent<PlayerAction>();
+            StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.02f, () => { m_TempPlayer = leavingPlayer; OnLeaveFloor(); }));
         }
     }
 
