@@ -139,6 +139,19 @@ namespace CAcid.Tests
             Assert.Equal(-player.commonRunSpeed * 0.25f, player.buffRunSpeed, 3);
             EngineHost.StepSeconds(0.5f);
             Assert.Equal(0f, player.buffRunSpeed, 3);
+
+            // Two cars that drive off a mobile floor together are both let go.
+            var floor = Make("MobileFloor", typeof(MobileFloor));
+            var area = Make("Area", typeof(BoxCollider2D), typeof(CollisionChecker2D));
+            area.transform.SetParent(floor.transform);
+            area.SetActive(true);
+            Set(floor.GetComponent<MobileFloor>(), "m_CC2D", area.GetComponent<CollisionChecker2D>());
+            floor.SetActive(true);
+            var cars = new[] { player, Player() };
+            foreach (var message in new[] { "OnTriggerEnter2D", "OnTriggerExit2D" })
+                foreach (var car in cars) area.SendMessage(message, car.transform.Find("Head").GetComponent<Collider2D>());
+            EngineHost.StepSeconds(0.1f);
+            Assert.All(cars, car => Assert.True(car.transform.parent == null && car.effectedByTerrain));
         }
     
 
