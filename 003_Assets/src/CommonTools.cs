@@ -157,6 +157,7 @@ public class CommonTools
 
         //存储图片
         File.WriteAllBytes(fileName, t2d.EncodeToJPG(quality));//对上面创建的Texture2D进行EncodeToJPG()编码并存储到指定文件中
+        UnityEngine.Object.Destroy(t2d);
         Debug.Log("截图已保存至：" + fileName);
     }
 
@@ -169,6 +170,7 @@ public class CommonTools
     {
         Texture2D screenShot = GetScreenTextureByRect(new Rect(0, 0, Screen.width, Screen.height));
         Color pointColor = screenShot.GetPixel(loc.x, loc.y);
+        UnityEngine.Object.Destroy(screenShot);
         return pointColor;
     }
 
