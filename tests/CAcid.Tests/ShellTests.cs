@@ -104,6 +104,21 @@ namespace CAcid.Tests
             Assert.Equal(37, saved.mainVolume);
             Assert.Equal("en-US", saved.language);
             Assert.Equal(KeyCode.K, saved.skillKey);
+
+            // The mobile panel, started again, keeps the saved language.
+            Game.Start();
+            var selector = Game.Make("Language", typeof(Text), typeof(StringSelector)).GetComponent<StringSelector>();
+            foreach (var f in new[] { "m_LeftButton", "m_RightButton" }) Game.Set(selector, f, new GameObject(f).AddComponent<Button>());
+            Game.Set(selector, "m_DisplayLabel", selector.GetComponent<Text>());
+            selector.gameObject.SetActive(true);
+            var mobile = Game.Make("Mobile", typeof(SettingsPanelMobile)).GetComponent<SettingsPanelMobile>();
+            mobile.background = new GameObject("Background", typeof(CanvasGroup), typeof(Image)).GetComponent<CanvasGroup>();
+            mobile.window = new GameObject("Window").transform;
+            foreach (var f in new[] { "m_BGMToggle", "m_SEToggle" }) Game.Set(mobile, f, new GameObject(f).AddComponent<Toggle>());
+            Game.Set(mobile, "m_LanguageSelector", selector);
+            mobile.gameObject.SetActive(true);
+            EngineHost.Step();
+            Assert.Equal("en-US", L10NManager.instance.currentLanguage);
             GameSettingsInfo.Current = GameSettingsInfo.CreateDefault();
         }
 
@@ -250,6 +265,7 @@ namespace CAcid.Tests
             var box = UnityEngine.Object.FindObjectOfType<MessageBox>();
             Assert.Equal("Sure?", box.contentLabel.text);
 
+            box.okButton.onClick.Invoke();
             box.okButton.onClick.Invoke();
             Assert.Equal(0, oks);
             EngineHost.StepSeconds(0.5f);
