@@ -97,6 +97,8 @@ namespace CAcid.Tests
             var panel = Online.Part<PlayerInfoShowPanel>();
             panel.m_PlayerNameInput.onEndEdit.Invoke("Dave");
             Assert.False(panel.BlockObj.activeSelf);
+            SqliteConnector.DBPlayerInfo.CloseConnection();
+            SqliteConnector.DBPlayerInfo = null;
             PlayerInfo.instance.playerName = "other";
             PlayerInfo.instance.LoadPlayerInfo();
             Assert.Equal("Dave", PlayerInfo.instance.playerName);

@@ -117,6 +117,12 @@ namespace CAcid.Tests
             Assert.False(loaded.isNewSave);
             Assert.True(loaded.SavePlotList.Find(p => p.ID == 2).IsFinished);
             Assert.False(loaded.SavePlotList.Find(p => p.ID == 1).IsFinished);
+
+            // A mobile save from before a collection was added keeps its level progress.
+            File.WriteAllText(TelvaTix.SAVE_FILE_PATH + "0.sav", "{\"version\":1,\"lastPlayedLevelID\":3,\"unlockedLevelID\":4,\"collectionData\":{}}");
+            var mobile = new SaveModelMobile(TelvaTix.SAVE_FILE_PATH + "0.sav");
+            mobile.Load();
+            Assert.Equal(4, mobile.unlockedLevelID);
         }
     
 
