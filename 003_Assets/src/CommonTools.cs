@@ -324,8 +324,9 @@ public class CommonTools
         {
             using (FileStream fs = new FileStream(fileName, FileMode.Open))
             {
-                MD5 md5 = MD5.Create();
-                byte[] fileMD5 = md5.ComputeHash(fs);
+                byte[] fileMD5;
+                using (MD5 md5 = MD5.Create())
+                    fileMD5 = md5.ComputeHash(fs);
 
                 StringBuilder strB = new StringBuilder();
                 for (int i = 0; i < fileMD5.Length; i++)
@@ -349,8 +350,9 @@ public class CommonTools
     /// <returns></returns>
     public static string GetBytesMD5(byte[] bytes)
     {
-        MD5 md5 = MD5.Create();
-        byte[] bytesMD5 = md5.ComputeHash(bytes);
+        byte[] bytesMD5;
+        using (MD5 md5 = MD5.Create())
+            bytesMD5 = md5.ComputeHash(bytes);
 
         StringBuilder strB = new StringBuilder();
         for (int i = 0; i < bytesMD5.Length; i++)
