@@ -230,6 +230,7 @@ public class PlayerInfo
                     Debug.Log(_e.Message);
                 }
             }
+            FullTable.Close();
             return notNull;
         }
     }
