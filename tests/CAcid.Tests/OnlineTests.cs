@@ -170,6 +170,15 @@ namespace CAcid.Tests
             Online.Part<GuestParts>();
             Online.Until(() => GameDataManager.currentGameData != null);
             Assert.Equal(2, GameDataManager.currentGameData.repair_ticket);
+
+            // a server that has lost the data refuses the next update, and the local data stays
+            var emptyCms = new GameCmsServer();
+            emptyCms.Start(0);
+            GameConfig.configFile["CmsApiUrl"] = emptyCms.Url;
+            Assert.True(GameDataManager.AddRepairTicket(1));
+            Online.Until(() => false, 0.3f, false);
+            emptyCms.Stop();
+            Assert.Equal(3, GameDataManager.currentGameData?.repair_ticket);
         }
 
         [Fact]
