@@ -98,7 +98,7 @@ public class MapPackToolsBar : MonoBehaviour
     {
         MapPackRequestSendHandle mapPackHandler = new MapPackRequestSendHandle();
         var returnResult = mapPackHandler.UploadMapPackInfo(mapPackEditPanel.currentMapPackInfo);
-        if (returnResult.IsSuccess)
+        if (returnResult != null && returnResult.IsSuccess)
         {
             MessageBox.ShowHint("提示", "上传地图包成功");
         }
