@@ -170,8 +170,18 @@ public class GameScoreFormPanel : FullScreenDialogBase
             foreach (var model in modelList)
             {
                 ++i;
+                if (i > playerScoreItemList.Count)
+                {
+                    var go = Instantiate(playerGameScoreModelItemPrefab, content, false);
+                    playerScoreItemList.Add(go.GetComponent<PlayerGameScoreItemUI>());
+                }
                 var item = playerScoreItemList[i - 1];
+                item.gameObject.SetActive(true);
                 item.UpdateShow(i, model);
+            }
+            for (int j = i; j < playerScoreItemList.Count; j++)
+            {
+                playerScoreItemList[j].gameObject.SetActive(false);
             }
         }
     }
