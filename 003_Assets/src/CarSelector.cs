@@ -59,6 +59,7 @@ public class CarSelector : FullScreenDialogBase
             m_CarItems.Add(carItem);
         }
 
+        m_CarItems[0].isLocked = false;
         m_CarItems[SaveManager.instance.currentSave.currentSelectPlayerIndex].toggle.isOn = true;
         selectButton.onClick.AddListener(OnSelectButtonClick);
 
