@@ -654,6 +654,7 @@ namespace CAcid.Tests
             Assert.True(items[2].needWatchAd);
             Assert.True(items[1].isLocked);
             Assert.False(items[2].isLocked);
+            Assert.True(Get<UnityEngine.UI.Button>(panel, "m_SelectButton").interactable);
             panel.Show();
             items[2].toggle.isOn = true;
             Get<UnityEngine.UI.Button>(panel, "m_SelectButton").onClick.Invoke();
