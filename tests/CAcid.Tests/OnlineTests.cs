@@ -364,6 +364,10 @@ namespace CAcid.Tests
             var rows = table.playerScoreItemList.ToArray();
             Assert.Equal(new[] { "b", "a" }, Array.ConvertAll(rows, r => r.playerNameText.text));
             Assert.Equal("1", rows[0].rankText.text);
+            models.Add(new PlayerGameScoreModel { playerName = "c", gameScore = 5, portraitPath = "" });
+            table.SetPlayerGameInfoModels(models);
+            table.OnTableShow();
+            Assert.Equal("c", table.playerScoreItemList[1].playerNameText.text);
 
             PlayerActionScore.allPlayersScores.Clear();
             PlayerActionScore.allPlayersScores.Add(new PlayerActionScore { score = models[1] });
