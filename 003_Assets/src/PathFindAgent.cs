@@ -56,8 +56,8 @@ public class PathFindAgent : MonoBehaviour
         Vector2 minGrid = MapCreater.instance.allTerrainGrids[0, MapCreater.instance.mapGridSize.height - 1].transform.position;
         Vector2 maxGrid = MapCreater.instance.allTerrainGrids[MapCreater.instance.mapGridSize.width - 1, 0].transform.position;
 
-        int x = (int)System.Math.Round((position.x - minGrid.x) / (maxGrid.x - minGrid.x) * (MapCreater.instance.mapGridSize.width - 1));
-        int y = (int)System.Math.Round((position.y - minGrid.y) / (maxGrid.y - minGrid.y) * (MapCreater.instance.mapGridSize.height - 1));
+        int x = (int)System.Math.Round((position.x - minGrid.x) / (maxGrid.x - minGrid.x) * (MapCreater.instance.mapGridSize.height - 1));
+        int y = (int)System.Math.Round((position.y - minGrid.y) / (maxGrid.y - minGrid.y) * (MapCreater.instance.mapGridSize.width - 1));
         y = MapArray.instance.MazeY - 1 - y;
 
         x = MapArray.instance.MazeX - 1 - x;
@@ -72,8 +72,8 @@ public class PathFindAgent : MonoBehaviour
         if (needRoteXY)
         {
             print(i + "," + j);
-            print("##############" + (MapArray.instance.MazeX - 1 - j) + "," + i);
-            TerrainGrid gird = MapCreater.instance.allTerrainGrids[MapArray.instance.MazeX - 1 - j, i];
+            print("##############" + (MapArray.instance.MazeY - 1 - j) + "," + i);
+            TerrainGrid gird = MapCreater.instance.allTerrainGrids[MapArray.instance.MazeY - 1 - j, i];
             return gird.transform.position;
         }
         else
