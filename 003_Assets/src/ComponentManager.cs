@@ -146,6 +146,11 @@ public class ComponentManager : ComponentBase {
     private void OnDestroy() {
         if (GameConfig.gameMode == GameMode.MapEditing) {
             ComponentPicker.instance.RemoveComponentArea(this);
+            foreach (var item in m_Components) {
+                if (item != null) {
+                    item.isInComponentArea = false;
+                }
+            }
         }
         Messenger.RemoveListener(StoryEvent.Event_GameStart.ToString(), AfterMapRun);
     }
