@@ -325,6 +325,13 @@ namespace CAcid.Tests
             MenuBarController.instance.SetTerrainFillMode((int)TerrainFillMode.FloodFill);
             Paint(map, 1, 4, 1);
             Assert.Equal(16, map.allTerrainGrids.Cast<TerrainGrid>().Count(g => g.terrainIndex == 1)); // all inside the edge
+
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            Click(Camera.main.WorldToScreenPoint(map.allTerrainGrids[2, 5].transform.position + Vector3.right * MapCreater.UNIT_LENGTH)); // past the right edge
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
         }
 
         [Fact]
