@@ -157,6 +157,7 @@ public class CommonTools
 
         //存储图片
         File.WriteAllBytes(fileName, t2d.EncodeToJPG(quality));//对上面创建的Texture2D进行EncodeToJPG()编码并存储到指定文件中
+        UnityEngine.Object.Destroy(t2d);
         Debug.Log("截图已保存至：" + fileName);
     }
 
@@ -169,6 +170,7 @@ public class CommonTools
     {
         Texture2D screenShot = GetScreenTextureByRect(new Rect(0, 0, Screen.width, Screen.height));
         Color pointColor = screenShot.GetPixel(loc.x, loc.y);
+        UnityEngine.Object.Destroy(screenShot);
         return pointColor;
     }
 
@@ -322,8 +324,9 @@ public class CommonTools
         {
             using (FileStream fs = new FileStream(fileName, FileMode.Open))
             {
-                MD5 md5 = MD5.Create();
-                byte[] fileMD5 = md5.ComputeHash(fs);
+                byte[] fileMD5;
+                using (MD5 md5 = MD5.Create())
+                    fileMD5 = md5.ComputeHash(fs);
 
                 StringBuilder strB = new StringBuilder();
                 for (int i = 0; i < fileMD5.Length; i++)
@@ -347,8 +350,9 @@ public class CommonTools
     /// <returns></returns>
     public static string GetBytesMD5(byte[] bytes)
     {
-        MD5 md5 = MD5.Create();
-        byte[] bytesMD5 = md5.ComputeHash(bytes);
+        byte[] bytesMD5;
+        using (MD5 md5 = MD5.Create())
+            bytesMD5 = md5.ComputeHash(bytes);
 
         StringBuilder strB = new StringBuilder();
         for (int i = 0; i < bytesMD5.Length; i++)

@@ -56,8 +56,8 @@ public class PathFindAgent : MonoBehaviour
         Vector2 minGrid = MapCreater.instance.allTerrainGrids[0, MapCreater.instance.mapGridSize.height - 1].transform.position;
         Vector2 maxGrid = MapCreater.instance.allTerrainGrids[MapCreater.instance.mapGridSize.width - 1, 0].transform.position;
 
-        int x = (int)System.Math.Round((position.x - minGrid.x) / (maxGrid.x - minGrid.x) * (MapCreater.instance.mapGridSize.width - 1));
-        int y = (int)System.Math.Round((position.y - minGrid.y) / (maxGrid.y - minGrid.y) * (MapCreater.instance.mapGridSize.height - 1));
+        int x = (int)System.Math.Round((position.x - minGrid.x) / (maxGrid.x - minGrid.x) * (MapCreater.instance.mapGridSize.height - 1));
+        int y = (int)System.Math.Round((position.y - minGrid.y) / (maxGrid.y - minGrid.y) * (MapCreater.instance.mapGridSize.width - 1));
         y = MapArray.instance.MazeY - 1 - y;
 
         x = MapArray.instance.MazeX - 1 - x;
@@ -72,8 +72,8 @@ public class PathFindAgent : MonoBehaviour
         if (needRoteXY)
         {
             print(i + "," + j);
-            print("##############" + (MapArray.instance.MazeX - 1 - j) + "," + i);
-            TerrainGrid gird = MapCreater.instance.allTerrainGrids[MapArray.instance.MazeX - 1 - j, i];
+            print("##############" + (MapArray.instance.MazeY - 1 - j) + "," + i);
+            TerrainGrid gird = MapCreater.instance.allTerrainGrids[MapArray.instance.MazeY - 1 - j, i];
             return gird.transform.position;
         }
         else
@@ -240,13 +240,12 @@ public class PathFindAgent : MonoBehaviour
                             if (map[newx, newy].G == 0 || tempg < map[newx, newy].G)
                             {
                                 map[newx, newy].G = tempg;    //G为起始点到当前点的距离
+                                map[newx, newy].fatherMode = grids;  //设置父节点
                             }
 
                             map[newx, newy].H = ManHattan(newx, newy); //H为当前点到终结点的距离
 
                             map[newx, newy].F = map[newx, newy].G + map[newx, newy].H;   //总估价
-
-                            map[newx, newy].fatherMode = grids;  //设置父节点
 
 
 
@@ -285,8 +284,8 @@ public class PathFindAgent : MonoBehaviour
         {
             t = path[path.Count - n - 1];
             n++;
+            return t;
         }
-        if (n > path.Count) return Vector3.zero;
-        return t;
+        return Vector3.zero;
     }
 }

@@ -273,6 +273,27 @@ namespace CAcid.Tests
             Assert.Equal(2.5f, copy.Size);
             Assert.Equal(sign.GetComponentID(), copy.GetComponentID());
             Assert.Equal(sign.transform.position, copy.transform.position);
+
+            var turret = (NewLaserTurret)Place(map, "NewLaserTurret", new Vector3(500, 300));
+            Set(turret, "m_Laser", turret.GetComponent<SpriteRenderer>());
+            turret.laserLength = 3f;
+            turret.ConfigWithJsonData(JsonMapper.ToObject(turret.WriteToJsonData().ToJson()));
+            Assert.Equal(3f, turret.laserLength, 3);
+
+            var prefab = Resources.Load<GameObject>("Prefabs/Components/BoomRobot").GetComponent<BoomRobot>();
+            prefab.watchLineRenderer = Node("Watch", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
+            prefab.damRangeLineRenderer = Node("Damage", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D)).GetComponent<LineRenderer>();
+            var boom = (BoomRobot)Place(map, "BoomRobot", new Vector3(500, 200));
+            boom.canRespawn = false;
+            var boomCopy = Object.Instantiate(boom.gameObject).GetComponent<BoomRobot>();
+            boomCopy.ConfigWithJsonData(JsonMapper.ToObject(boom.WriteToJsonData().ToJson()));
+            Assert.False(boomCopy.canRespawn);
+
+            var trap = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Components/PatrolTrap")).GetComponent<PatrolTrap>();
+            var trapCopy = Object.Instantiate(trap.gameObject).GetComponent<PatrolTrap>();
+            trap.StartDelay = 2f;
+            trapCopy.ConfigWithJsonData(JsonMapper.ToObject(trap.WriteToJsonData().ToJson()));
+            Assert.Equal(2f, trapCopy.StartDelay);
         }
 
         static Vector3 ScreenOf(Component c)
@@ -304,6 +325,13 @@ namespace CAcid.Tests
             MenuBarController.instance.SetTerrainFillMode((int)TerrainFillMode.FloodFill);
             Paint(map, 1, 4, 1);
             Assert.Equal(16, map.allTerrainGrids.Cast<TerrainGrid>().Count(g => g.terrainIndex == 1)); // all inside the edge
+
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            Click(Camera.main.WorldToScreenPoint(map.allTerrainGrids[2, 5].transform.position + Vector3.right * MapCreater.UNIT_LENGTH)); // past the right edge
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
         }
 
         [Fact]

@@ -97,6 +97,8 @@ namespace CAcid.Tests
             var panel = Online.Part<PlayerInfoShowPanel>();
             panel.m_PlayerNameInput.onEndEdit.Invoke("Dave");
             Assert.False(panel.BlockObj.activeSelf);
+            SqliteConnector.DBPlayerInfo.CloseConnection();
+            SqliteConnector.DBPlayerInfo = null;
             PlayerInfo.instance.playerName = "other";
             PlayerInfo.instance.LoadPlayerInfo();
             Assert.Equal("Dave", PlayerInfo.instance.playerName);
@@ -168,6 +170,15 @@ namespace CAcid.Tests
             Online.Part<GuestParts>();
             Online.Until(() => GameDataManager.currentGameData != null);
             Assert.Equal(2, GameDataManager.currentGameData.repair_ticket);
+
+            // a server that has lost the data refuses the next update, and the local data stays
+            var emptyCms = new GameCmsServer();
+            emptyCms.Start(0);
+            GameConfig.configFile["CmsApiUrl"] = emptyCms.Url;
+            Assert.True(GameDataManager.AddRepairTicket(1));
+            Online.Until(() => false, 0.3f, false);
+            emptyCms.Stop();
+            Assert.Equal(3, GameDataManager.currentGameData?.repair_ticket);
         }
 
         [Fact]
@@ -203,13 +214,11 @@ namespace CAcid.Tests
             Online.Until(() => LobbyChatClient.instance.publicIP == "127.0.0.1");
             shown.toggle.isOn = true;
             // while the room's game server doesn't answer, the join fails and the lobby handles the disconnect
-            var logged = new List<string>();
-            Application.LogCallback log = (text, stack, type) => logged.Add(stack);
-            Application.logMessageReceived += log;
             page.joinOnlineGameBtn.onClick.Invoke();
             EngineHost.StepFrames(3);
-            Application.logMessageReceived -= log;
-            Assert.Contains(logged, stack => stack.Contains("CAGameLobbyManager.OnClientDisconnect"));
+            var hint = UnityEngine.Object.FindObjectOfType<MessageBox>();
+            Assert.Equal(L10NManager.instance["ui_hint_disconnectfromhost"], hint.contentLabel.text);
+            hint.okButton.onClick.Invoke();
             NetworkServer.Listen(lobby.networkPort);
             page.joinOnlineGameBtn.onClick.Invoke();
             Online.Until(() => GameRoomPage.instance.gameObject.activeSelf);
@@ -355,6 +364,10 @@ namespace CAcid.Tests
             var rows = table.playerScoreItemList.ToArray();
             Assert.Equal(new[] { "b", "a" }, Array.ConvertAll(rows, r => r.playerNameText.text));
             Assert.Equal("1", rows[0].rankText.text);
+            models.Add(new PlayerGameScoreModel { playerName = "c", gameScore = 5, portraitPath = "" });
+            table.SetPlayerGameInfoModels(models);
+            table.OnTableShow();
+            Assert.Equal("c", table.playerScoreItemList[1].playerNameText.text);
 
             PlayerActionScore.allPlayersScores.Clear();
             PlayerActionScore.allPlayersScores.Add(new PlayerActionScore { score = models[1] });

@@ -117,6 +117,12 @@ namespace CAcid.Tests
             Assert.False(loaded.isNewSave);
             Assert.True(loaded.SavePlotList.Find(p => p.ID == 2).IsFinished);
             Assert.False(loaded.SavePlotList.Find(p => p.ID == 1).IsFinished);
+
+            // A mobile save from before a collection was added keeps its level progress.
+            File.WriteAllText(TelvaTix.SAVE_FILE_PATH + "0.sav", "{\"version\":1,\"lastPlayedLevelID\":3,\"unlockedLevelID\":4,\"collectionData\":{}}");
+            var mobile = new SaveModelMobile(TelvaTix.SAVE_FILE_PATH + "0.sav");
+            mobile.Load();
+            Assert.Equal(4, mobile.unlockedLevelID);
         }
     
 
@@ -139,6 +145,19 @@ namespace CAcid.Tests
             Assert.Equal(-player.commonRunSpeed * 0.25f, player.buffRunSpeed, 3);
             EngineHost.StepSeconds(0.5f);
             Assert.Equal(0f, player.buffRunSpeed, 3);
+
+            // Two cars that drive off a mobile floor together are both let go.
+            var floor = Make("MobileFloor", typeof(MobileFloor));
+            var area = Make("Area", typeof(BoxCollider2D), typeof(CollisionChecker2D));
+            area.transform.SetParent(floor.transform);
+            area.SetActive(true);
+            Set(floor.GetComponent<MobileFloor>(), "m_CC2D", area.GetComponent<CollisionChecker2D>());
+            floor.SetActive(true);
+            var cars = new[] { player, Player() };
+            foreach (var message in new[] { "OnTriggerEnter2D", "OnTriggerExit2D" })
+                foreach (var car in cars) area.SendMessage(message, car.transform.Find("Head").GetComponent<Collider2D>());
+            EngineHost.StepSeconds(0.1f);
+            Assert.All(cars, car => Assert.True(car.transform.parent == null && car.effectedByTerrain));
         }
     
 
@@ -635,6 +654,7 @@ namespace CAcid.Tests
             Assert.True(items[2].needWatchAd);
             Assert.True(items[1].isLocked);
             Assert.False(items[2].isLocked);
+            Assert.True(Get<UnityEngine.UI.Button>(panel, "m_SelectButton").interactable);
             panel.Show();
             items[2].toggle.isOn = true;
             Get<UnityEngine.UI.Button>(panel, "m_SelectButton").onClick.Invoke();
