@@ -45,15 +45,10 @@ public class EditorCreateNpcModel : EditorActionModelBase
         //具备CharacterId作为初始数据
         if (characterIdTemp >= 0)
         {
-            int index = 0;
-            foreach (var characterModel in CharacterManager.instance.AllCharacterModels)
+            int index = CharacterManager.instance.AllCharacterModels.FindIndex(model => model.ID == characterIdTemp);
+            if (index >= 0)
             {
-                if (characterModel.ID == characterIdTemp)
-                {
-                    targetType.value = index;
-                    break;
-                }
-                index++;
+                targetType.value = index;
             }
         }
         UsefulSet = true;
