@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -58,14 +57,19 @@ public class MobileFloor : PatrolComponentBase
     {
         if (sender.name == "Head")
         {
-            m_TempPlayer = sender.GetComponentInParent<PlayerAction>();
+            PlayerAction leavingPlayer = sender.GetComponentInParent<PlayerAction>();
 
             Coroutine pendingLeave;
-            if (m_LeaveRoutines.TryGetValue(m_TempPlayer, out pendingLeave))
+            if (m_LeaveRoutines.TryGetValue(leavingPlayer, out pendingLeave))
             {
                 StopCoroutine(pendingLeave);
             }
-            m_LeaveRoutines[m_TempPlayer] = StartCoroutine(LeaveFloorAfterDelay(m_TempPlayer));
+            m_LeaveRoutines[leavingPlayer] = StartCoroutine(TelvaTix.DelayDoAction_Coroutine(0.02f, () =>
+            {
+                m_LeaveRoutines.Remove(leavingPlayer);
+                m_TempPlayer = leavingPlayer;
+                OnLeaveFloor();
+            }));
         }
     }
 
@@ -100,14 +104,6 @@ public class MobileFloor : PatrolComponentBase
     public override void Stop()
     {
         base.Stop();
-    }
-
-    private IEnumerator LeaveFloorAfterDelay(PlayerAction player)
-    {
-        yield return new WaitForSeconds(0.02f);
-        m_LeaveRoutines.Remove(player);
-        m_TempPlayer = player;
-        OnLeaveFloor();
     }
 
     void OnLeaveFloor()
