@@ -3,6 +3,7 @@ using DallaRo.Network.Common.Models.Chat;
 using DallaRo.Network.Common.Utils;
 using SuperSocket.ClientEngine;
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Net;
 using System.Text;
@@ -34,6 +35,14 @@ public class LobbyChatClient : MonoBehaviour
 
     private Thread m_ReConnectThread;
     private bool m_RecvMsg;
+    private readonly object m_MsgLock = new object();
+    //按行拼接收到的数据（TCP会拆开或合并消息）
+    private readonly List<byte> m_RecvBuffer = new List<byte>();
+    //会话事件在子线程触发，心跳的停止与重启交给主线程（Update）
+    private bool m_SessionClosed;
+    private bool m_Reconnected;
+    //主动断开或销毁时不再重连
+    private bool m_StopReconnect;
 
     /// <summary>
     /// 是否已经启动
@@ -109,6 +118,7 @@ public class LobbyChatClient : MonoBehaviour
     {
         this.userName = userName;
         this.userLevel = userLevel;
+        m_StopReconnect = false;
 
         if (m_TcpSession == null)
         {
@@ -131,6 +141,7 @@ public class LobbyChatClient : MonoBehaviour
         if (!m_TcpSession.IsConnected)
             return;
 
+        m_StopReconnect = true;
         m_TcpSession.Close();
     }
 
@@ -145,33 +156,39 @@ public class LobbyChatClient : MonoBehaviour
 
     void OnDataReceived(object sender, DataEventArgs e)
     {
-        //接收到数据已经全部接收，做数据操作即可。
-        byte[] data = new byte[e.Length];
-        Array.Copy(e.Data, data, e.Length);
-
-        ChatMessage message = new ChatMessage(data);
-
-        //递交主线程
-        switch (message.msgHeader)
+        //一条消息以换行结尾：TCP可能把一条消息拆成几次收到，或把几条合在一次收到
+        for (int i = e.Offset; i < e.Offset + e.Length; i++)
         {
-            case MessageHeader.USER:
-                string s = FormatterHelper.GetHtmlColorString(EscapeRichText(message.userName), MessageColor.USER_NAME) +
-                           "(Lv." + message.userLevel + ")" + FormatterHelper.GetHtmlColorString(EscapeRichText(message.msgBody), MessageColor.MESSAGE);
-                DisplayMessage(s);
-                break;
-            case MessageHeader.ADMINISTRATOR:
-                DisplayMessage(FormatterHelper.GetHtmlColorString(message.msgBody, MessageColor.OFFICAL_ANNOUNCEMENT));
-                break;
-            case MessageHeader.UPDATE_PUBLICIP:
-                //聊天服务器协助对战UDP打洞需要
-                this.publicIP = message.msgBody;
-                Debug.Log("聊天服务器返回的公网IP：" + this.publicIP);
+            m_RecvBuffer.Add(e.Data[i]);
+            if (e.Data[i] != (byte)'\n')
+                continue;
+            byte[] data = m_RecvBuffer.ToArray();
+            m_RecvBuffer.Clear();
 
-                if (this.OnRecvPublicIP != null)
-                {
-                    this.OnRecvPublicIP(this.publicIP);
-                }
-                break;
+            ChatMessage message = new ChatMessage(data);
+
+            //递交主线程
+            switch (message.msgHeader)
+            {
+                case MessageHeader.USER:
+                    string s = FormatterHelper.GetHtmlColorString(EscapeRichText(message.userName), MessageColor.USER_NAME) +
+                               "(Lv." + message.userLevel + ")" + FormatterHelper.GetHtmlColorString(EscapeRichText(message.msgBody), MessageColor.MESSAGE);
+                    DisplayMessage(s);
+                    break;
+                case MessageHeader.ADMINISTRATOR:
+                    DisplayMessage(FormatterHelper.GetHtmlColorString(message.msgBody, MessageColor.OFFICAL_ANNOUNCEMENT));
+                    break;
+                case MessageHeader.UPDATE_PUBLICIP:
+                    //聊天服务器协助对战UDP打洞需要
+                    this.publicIP = message.msgBody;
+                    Debug.Log("聊天服务器返回的公网IP：" + this.publicIP);
+
+                    if (this.OnRecvPublicIP != null)
+                    {
+                        this.OnRecvPublicIP(this.publicIP);
+                    }
+                    break;
+            }
         }
     }
 
@@ -203,10 +220,10 @@ public class LobbyChatClient : MonoBehaviour
             this.Disconnected();
         }
 
-        StopSendHeartbeatMessageLoop();
+        m_SessionClosed = true;
 
         //断开重连
-        if (autoReconnect)
+        if (autoReconnect && !m_StopReconnect)
             ReConnect();
     }
 
@@ -252,13 +269,13 @@ public class LobbyChatClient : MonoBehaviour
             if (m_TcpSession != null)
             {
                 m_TcpSession.Connect(new IPEndPoint(IPAddress.Parse(serverIP), serverPort));
+                //连接是异步的：等一个间隔再看是否连上
+                Thread.Sleep(reconnectInterval * 1000);
                 if (m_TcpSession.IsConnected)
                 {
-                    SendHeartbeatMessageLoop(10);
+                    m_Reconnected = true;
                     break;
                 }
-                else
-                    Thread.Sleep(reconnectInterval * 1000);
             }
         }
     }
@@ -309,12 +326,27 @@ public class LobbyChatClient : MonoBehaviour
             }
         }
 
+        if (m_SessionClosed)
+        {
+            m_SessionClosed = false;
+            StopSendHeartbeatMessageLoop();
+        }
+
+        if (m_Reconnected)
+        {
+            m_Reconnected = false;
+            SendHeartbeatMessageLoop(10);
+        }
+
         if (m_RecvMsg)
         {
-            //接收到的消息显示（主线程）
-            InternalDisplayMessage(m_TmpMsg);
-            m_TmpMsg = string.Empty;
-            m_RecvMsg = false;
+            lock (m_MsgLock)
+            {
+                //接收到的消息显示（主线程）
+                InternalDisplayMessage(m_TmpMsg);
+                m_TmpMsg = string.Empty;
+                m_RecvMsg = false;
+            }
         }
     }
 
@@ -323,8 +355,12 @@ public class LobbyChatClient : MonoBehaviour
     /// </summary>
     public void DisplayMessage(string msg)
     {
-        m_TmpMsg = msg;
-        m_RecvMsg = true;
+        lock (m_MsgLock)
+        {
+            //同一帧内收到的几条消息都要显示
+            m_TmpMsg += (m_RecvMsg ? "\n" : string.Empty) + msg;
+            m_RecvMsg = true;
+        }
     }
 
     /// <summary>
@@ -365,6 +401,7 @@ public class LobbyChatClient : MonoBehaviour
         {
             if (m_TcpSession != null)
             {
+                m_StopReconnect = true;
                 m_TcpSession.Close();
             }
 

@@ -136,6 +136,50 @@ namespace CAcid.Tests
             Assert.False(chat.sendButton.interactable);
             EngineHost.StepSeconds(chat.sendInterval + 1);
             Assert.True(chat.sendButton.interactable);
+
+            // a message split over two reads, and two messages in one read, are each shown whole
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var other = Online.Part<LobbyChatClient>(c => { c.serverIP = "127.0.0.1"; c.serverPort = ((IPEndPoint)listener.LocalEndpoint).Port; c.autoReconnect = false; });
+            other.Connect("gina", 1);
+            using (var peer = listener.AcceptTcpClient())
+            {
+                Func<string, byte[]> line = body => System.Text.Encoding.UTF8.GetBytes(new DallaRo.Network.Common.Models.Chat.ChatMessage(
+                    DallaRo.Network.Common.Defines.Chat.MessageHeader.USER, "hank", 1, body).ToMsgString());
+                byte[] first = line("one"), rest = line("two").Concat(line("three")).ToArray();
+                peer.GetStream().Write(first, 0, 5);
+                Thread.Sleep(100);
+                peer.GetStream().Write(first.Skip(5).Concat(rest).ToArray());
+                Online.Until(() => other.chatLabel.text.Contains("three"));
+            }
+            listener.Stop();
+            Assert.Contains("one", other.chatLabel.text);
+            Assert.Contains("two", other.chatLabel.text);
+
+            // a dropped connection is made again and beats again; a disconnect, or a destroyed client, stays away
+            var server = new LobbyChatServer();
+            server.Start(0);
+            int port = server.Port;
+            var again = Online.Part<LobbyChatClient>(c => { c.serverIP = "127.0.0.1"; c.serverPort = port; c.reconnectInterval = 1; });
+            again.Connect("ivan", 1);
+            Online.Until(() => server.ConnectedCount == 1);
+            server.Stop();
+            Online.Until(() => !again.IsInvoking("SendHeartbeatMessage"));
+            server = new LobbyChatServer();
+            server.Start(port);
+            Online.Until(() => server.ConnectedCount == 1 && again.IsInvoking("SendHeartbeatMessage"));
+            int tries = 0;
+            again.Error += () => tries++;
+            again.Disconnect();
+            var last = Online.Part<LobbyChatClient>(c => { c.serverIP = "127.0.0.1"; c.serverPort = port; });
+            last.Connect("judy", 1);
+            Online.Until(() => server.ConnectedCount == 1 && last.isStarted);
+            last.Error += () => tries++;
+            UnityEngine.Object.Destroy(last.gameObject);
+            Online.Until(() => false, 0.5f, false);
+            Assert.Equal(0, server.ConnectedCount);
+            Assert.Equal(0, tries);
+            server.Stop();
         }
 
         [Fact]
