@@ -363,8 +363,8 @@ public class Boss_BCU : PatrolComponentBase
                     }
                     else
                     {
-                        m_TargetComponent = null;
                         DeAttachEvent();
+                        m_TargetComponent = null;
                         ShowLineToTarget(false);
                     }
                 });

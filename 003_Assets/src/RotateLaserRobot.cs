@@ -160,7 +160,7 @@ public class RotateLaserRobot : ComponentBase
         {
             if (m_LaserLengthSlider == null)
             {
-                m_LaserLengthSlider = CommonTools.CreateSlider("激光长度", new Vector3(0, -150, 0), 1, 5f, laserLength, customUiController.GetRectTransform());
+                m_LaserLengthSlider = CommonTools.CreateSlider("激光长度", new Vector3(0, -100, 0), 1, 5f, laserLength, customUiController.GetRectTransform());
                 m_LaserLengthSlider.displayStyle = SliderDisplayStyle.Decimal;
                 m_LaserLengthSlider.onValueChanged.AddListener(v =>
                 {
@@ -179,7 +179,7 @@ public class RotateLaserRobot : ComponentBase
         {
             if (m_RotateSpeedSlider == null)
             {
-                m_RotateSpeedSlider = CommonTools.CreateSlider("转速", new Vector3(0, -150, 0), 1, 5f, rotateSpeed, customUiController.GetRectTransform());
+                m_RotateSpeedSlider = CommonTools.CreateSlider("转速", new Vector3(0, -125, 0), 1, 5f, rotateSpeed, customUiController.GetRectTransform());
                 m_RotateSpeedSlider.displayStyle = SliderDisplayStyle.Decimal;
                 m_RotateSpeedSlider.onValueChanged.AddListener(v =>
                 {

@@ -312,8 +312,8 @@ public class TransferGate : ComponentBase
                         TransferGate.LastSettingTransferGate = this;
                     }else{
                         TransferGate.LastSettingTransferGate = null;
-                        m_TargetComponent = null;
                         DeAttachEvent();
+                        m_TargetComponent = null;
 
                         ShowLineToTarget(false);
                     }

@@ -496,8 +496,8 @@ public class TriggerZone : ComponentBase {
 						TriggerZone.LastSettingTriggerZone = this;
 					}else {
 						TriggerZone.LastSettingTriggerZone = null;
-						m_TargetComponent = null;
 						DeAttachEvent ();
+						m_TargetComponent = null;
 						ShowLineToTarget (false);
 					}
 				});

@@ -143,6 +143,9 @@ namespace CAcid.Tests
             Node("NameLabel", rep.customSlider.transform, typeof(Text));
             Node("ValueLabel", rep.customSlider.transform, typeof(Text));
             rep.customSlider.AddComponent<CustomSlider>();
+            rep.customToggle = UiPrefab("CustomToggle");
+            Node("NameLabel", rep.customToggle.transform, typeof(Text));
+            rep.customToggle.AddComponent<CustomToggle>();
 
             Node("DebugPanel", ui.transform, typeof(RectTransform), typeof(DebugPanel));
             var selector = Node("CharacterSelector", ui.transform, typeof(RectTransform)).AddComponent<CharacterSelector>();
@@ -280,6 +283,21 @@ namespace CAcid.Tests
             turret.ConfigWithJsonData(JsonMapper.ToObject(turret.WriteToJsonData().ToJson()));
             Assert.Equal(3f, turret.laserLength, 3);
 
+            // the rotating laser's sliders each have a place of their own
+            var rotating = Place(map, "RotateLaserRobot", new Vector3(600, 300));
+            rotating.SendMessage("OnMouseDown");
+            Assert.Equal(3, rotating.customUiController.GetComponentsInChildren<CustomSlider>().Select(s => s.transform.localPosition).Distinct().Count());
+
+            // unticking a trigger zone's link lets its target go
+            Node("Line", Resources.Load<GameObject>("Prefabs/Components/TriggerZone").transform, typeof(LineRenderer));
+            var zone = (TriggerZone)Place(map, "TriggerZone", new Vector3(600, 200));
+            zone.SendMessage("OnMouseDown");
+            zone.startChooseTarget = true;
+            zone.OnFinishSelectTarget(sign);
+            zone.startChooseTarget = false;
+            Assert.Empty((System.Collections.Generic.List<TriggerZone>)Game.Field(sign, "m_TriggerZones").GetValue(sign));
+
+
             var prefab = Resources.Load<GameObject>("Prefabs/Components/BoomRobot").GetComponent<BoomRobot>();
             prefab.watchLineRenderer = Node("Watch", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D), typeof(CollisionChecker2D)).GetComponent<LineRenderer>();
             prefab.damRangeLineRenderer = Node("Damage", prefab.transform, typeof(LineRenderer), typeof(CircleCollider2D)).GetComponent<LineRenderer>();
@@ -294,6 +312,7 @@ namespace CAcid.Tests
             trap.StartDelay = 2f;
             trapCopy.ConfigWithJsonData(JsonMapper.ToObject(trap.WriteToJsonData().ToJson()));
             Assert.Equal(2f, trapCopy.StartDelay);
+
         }
 
         static Vector3 ScreenOf(Component c)
