@@ -491,8 +491,8 @@ public class CommonTools
         while (!data.isDone) { }//不知道为什么，使用协程无法完成任务，只能阻塞完成该任务
         error = data.error;
 
-        //跳过文件头读取Json文本
-        string text = System.Text.Encoding.UTF8.GetString(data.bytes, 3, data.bytes.Length - 3);
+        //跳过文件头（有的话）读取Json文本
+        string text = System.Text.Encoding.UTF8.GetString(data.bytes).TrimStart('\uFEFF');
         return text;
     }
 

@@ -295,6 +295,7 @@ public class SaveModel {
             SavePosition = JsonMapper.ToObject<LitVector3>((string) saveData["SavePosition"]);
         } catch (Exception e) {
             Debug.Log(e);
+            return false;
         }
         isNewSave = false;
         return true;

@@ -118,6 +118,11 @@ namespace CAcid.Tests
             Assert.True(loaded.SavePlotList.Find(p => p.ID == 2).IsFinished);
             Assert.False(loaded.SavePlotList.Find(p => p.ID == 1).IsFinished);
 
+            // A save cut short reads as a failure, not as a loaded save.
+            string saved = File.ReadAllText(TelvaTix.SAVE_FILE_PATH + "Save0.sav");
+            File.WriteAllText(TelvaTix.SAVE_FILE_PATH + "Save0.sav", saved.Substring(0, saved.Length / 2));
+            Assert.False(new SaveModel().Load());
+
             // A mobile save from before a collection was added keeps its level progress.
             File.WriteAllText(TelvaTix.SAVE_FILE_PATH + "0.sav", "{\"version\":1,\"lastPlayedLevelID\":3,\"unlockedLevelID\":4,\"collectionData\":{}}");
             var mobile = new SaveModelMobile(TelvaTix.SAVE_FILE_PATH + "0.sav");
@@ -600,6 +605,11 @@ namespace CAcid.Tests
             saved.Load();
             Assert.False(saved.levelInfos.Find(l => l.chapterID == 1 && l.ID == 0).isLocked);
             Assert.True(saved.levelInfos.Find(l => l.chapterID == 1 && l.ID == 1).isLocked);
+
+            // A map file written without a byte-order mark reads whole.
+            string path = Path.Combine(Game.PersistentPath, "NoMark.json");
+            File.WriteAllText(path, "{\"mapInfo\":{}}", new System.Text.UTF8Encoding(false));
+            Assert.Equal("{\"mapInfo\":{}}", CommonTools.ReadJsonAndroid(path, out _));
         }
     
 
