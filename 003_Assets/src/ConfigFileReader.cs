@@ -2,8 +2,8 @@
  * Parses separator-delimited key/value lines into a dictionary, from a file path or from a string.
  * Lines starting with "//" are skipped, each line is split at its first separator, and the first
  * occurrence of a key wins. The path constructors read the file at once, while the parameterless
- * one needs LoadFromFile or LoadFromContent first. Save writes the dictionary back with a fixed
- * '='.
+ * one needs LoadFromFile or LoadFromContent first. Save writes the dictionary back with the same
+ * separator.
  */
 using UnityEngine;
 using System;
@@ -256,13 +256,13 @@ public class ConfigFileReader
     {
         try
         {
-            // Save rewrites the whole file with '=' whatever separator was used, drops comment
-            // lines, and rethrows any exception as a plain Exception.
+            // Save rewrites the whole file with the reader's separator, drops comment lines, and
+            // rethrows any exception as a plain Exception.
             using (var reader = new StreamWriter(filePath, false, this.encoding == DEFAULT_ENCODING ? new UTF8Encoding(false) : this.encoding))
             {
                 foreach (var pair in m_KeyValueDictionary)
                 {
-                    reader.WriteLine(pair.Key + "=" + pair.Value);
+                    reader.WriteLine(pair.Key + separator + pair.Value);
                 }
             }
         }

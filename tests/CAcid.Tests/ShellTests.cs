@@ -54,6 +54,13 @@ namespace CAcid.Tests
             Assert.Equal(42, info.mainVolume);
             Assert.Equal(GameSettingsInfo.GetDefaultValue("BGMVolume"), info.BGMVolume);
             Assert.Equal(info.BGMVolume.ToString(), new ConfigFileReader(path)["BGMVolume"]);
+
+            // a file read with another separator is written back with it
+            File.WriteAllText(path, "mainVolume:42\r\n");
+            var colon = new ConfigFileReader(path, ':');
+            colon["mainVolume"] = "7";
+            colon.Save();
+            Assert.Equal("7", new ConfigFileReader(path, ':')["mainVolume"]);
         }
 
         [Fact]
