@@ -94,10 +94,12 @@ public class LANGamePage : CAPageBase {
                 return;
             }
             //有相同房间名则提示，无相同房间名则创建
-            foreach (var room in m_GameRoomInfos) {
-                if (gameRoomInfo.roomName == room.roomName) {
-                    MessageBox.ShowHint("提示", "该房间名已被使用，请更换一个房间名~", null);
-                    return;
+            lock (m_GameRoomInfos) {
+                foreach (var room in m_GameRoomInfos) {
+                    if (gameRoomInfo.roomName == room.roomName) {
+                        MessageBox.ShowHint("提示", "该房间名已被使用，请更换一个房间名~", null);
+                        return;
+                    }
                 }
             }
             GameRoomPage gameRoomPage = (GameRoomPage)CAGameLobbyManager.instance.pageSwitcher.GetPageAtIndex(2);
@@ -174,26 +176,27 @@ public class LANGamePage : CAPageBase {
         if (recvClient == null) return; //已关闭（OnDestroy先置空再关闭）
         var infoBytes = recvClient.EndReceive(result, ref remotePoint);
         object obj = FormatterHelper.Deserialize(infoBytes);
-        if (obj == null) {
-            return;
-        }
-        GameRoomInfo roomInfo = (GameRoomInfo)obj;
+        //不是房间信息的数据包也要继续接收
+        GameRoomInfo roomInfo = obj as GameRoomInfo;
 
-        if (roomInfo.internalIP != CAGameLobbyManager.instance.hostGameRoomInfo.internalIP) {
-            if (!m_GameRoomMsgCounter.ContainsKey(roomInfo.internalIP)) {
-                m_GameRoomMsgCounter.Add(roomInfo.internalIP, 0);
-                m_TmpDic.Add(roomInfo.internalIP, 0);
-            } else {
-                m_GameRoomMsgCounter[roomInfo.internalIP]++;
-                if (m_GameRoomMsgCounter[roomInfo.internalIP] > 999) {
-                    m_GameRoomMsgCounter[roomInfo.internalIP] = 0;
+        if (roomInfo != null && roomInfo.internalIP != CAGameLobbyManager.instance.hostGameRoomInfo.internalIP) {
+            //接收回调在线程池中执行，与主线程的 Update 和刷新互斥
+            lock (m_GameRoomInfos) {
+                if (!m_GameRoomMsgCounter.ContainsKey(roomInfo.internalIP)) {
+                    m_GameRoomMsgCounter.Add(roomInfo.internalIP, 0);
+                    m_TmpDic.Add(roomInfo.internalIP, 0);
+                } else {
+                    m_GameRoomMsgCounter[roomInfo.internalIP]++;
+                    if (m_GameRoomMsgCounter[roomInfo.internalIP] > 999) {
+                        m_GameRoomMsgCounter[roomInfo.internalIP] = 0;
+                    }
                 }
-            }
-            GameRoomInfo oldRoomInfo = CheckGameRoomByIP(roomInfo.internalIP);
-            if (oldRoomInfo == null) {
-                m_GameRoomInfos.Add(roomInfo);
-            } else {
-                m_GameRoomInfos[m_GameRoomInfos.IndexOf(oldRoomInfo)] = roomInfo;
+                GameRoomInfo oldRoomInfo = CheckGameRoomByIP(roomInfo.internalIP);
+                if (oldRoomInfo == null) {
+                    m_GameRoomInfos.Add(roomInfo);
+                } else {
+                    m_GameRoomInfos[m_GameRoomInfos.IndexOf(oldRoomInfo)] = roomInfo;
+                }
             }
         }
 
@@ -296,17 +299,19 @@ public class LANGamePage : CAPageBase {
     private void Update() {
         m_Timer += Time.deltaTime;
         if (m_Timer > reserveInterval) {
-            foreach (var key in m_GameRoomMsgCounter.Keys) {
-                if (m_GameRoomMsgCounter[key] == m_TmpDic[key]) {
-                    //根据其IP清除过时房间
-                    foreach (var room in m_GameRoomInfos) {
-                        if (room.internalIP == key) {
-                            m_GameRoomInfos.Remove(room);
-                            break;
+            lock (m_GameRoomInfos) {
+                foreach (var key in m_GameRoomMsgCounter.Keys) {
+                    if (m_GameRoomMsgCounter[key] == m_TmpDic[key]) {
+                        //根据其IP清除过时房间
+                        foreach (var room in m_GameRoomInfos) {
+                            if (room.internalIP == key) {
+                                m_GameRoomInfos.Remove(room);
+                                break;
+                            }
                         }
                     }
+                    m_TmpDic[key] = m_GameRoomMsgCounter[key];
                 }
-                m_TmpDic[key] = m_GameRoomMsgCounter[key];
             }
             m_Timer = 0;
         }
@@ -321,12 +326,14 @@ public class LANGamePage : CAPageBase {
         m_GameRoomItemPool.ForEach(go => {
             go.SetActive(false);
         });
-        for (int i = 0; i < m_GameRoomInfos.Count; i++) {
-            if (i >= m_GameRoomItemPool.Count) {
-                CreateGameRoomToggleItem(); //制作
+        lock (m_GameRoomInfos) {
+            for (int i = 0; i < m_GameRoomInfos.Count; i++) {
+                if (i >= m_GameRoomItemPool.Count) {
+                    CreateGameRoomToggleItem(); //制作
+                }
+                m_GameRoomItemPool[i].SetActive(true);
+                m_GameRoomItemPool[i].GetComponent<GameRoomToggleItem>().model = m_GameRoomInfos[i];
             }
-            m_GameRoomItemPool[i].SetActive(true);
-            m_GameRoomItemPool[i].GetComponent<GameRoomToggleItem>().model = m_GameRoomInfos[i];
         }
         //有无可用房间的判断效果：显示或隐藏“无机参战~”条目
         noneGameLabel.SetActive(m_GameRoomInfos.Count == 0);

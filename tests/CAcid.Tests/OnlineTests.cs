@@ -282,6 +282,7 @@ namespace CAcid.Tests
             var page = LANGamePage.instance;
             using (var udp = new System.Net.Sockets.UdpClient())
             {
+                udp.Send(new byte[] { 1, 2, 3 }, 3, "127.0.0.1", 8888); // a stray packet that is no room
                 for (int i = 1; i <= 6; i++)
                 {
                     byte[] bytes = DallaRo.Network.Common.Utils.FormatterHelper.Serialize(new GameRoomInfo { roomName = "LAN" + i, internalIP = "10.0.0." + i, maxPlayerCapacity = 4 });
