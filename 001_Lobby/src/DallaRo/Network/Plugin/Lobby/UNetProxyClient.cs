@@ -213,7 +213,22 @@ namespace DallaRo.Network.Plugin.Lobby
         {
             UdpClient client = (UdpClient)result.AsyncState;
             if (client != udpClient) return; //已关闭（OnDestroy）或已被InitUdpClient替换
-            byte[] datagram = client.EndReceive(result, ref m_RemoteEP);
+            byte[] datagram;
+            try
+            {
+                datagram = client.EndReceive(result, ref m_RemoteEP);
+            }
+            catch (ObjectDisposedException)
+            {
+                return; //检查之后才被关闭或替换
+            }
+            catch (SocketException e)
+            {
+                //接收出错时继续接收，否则接收循环就此停止
+                Debug.LogError(e);
+                client.BeginReceive(ReceiveCallBack, client);
+                return;
+            }
 
             if (IPAddress.IsLoopback(m_RemoteEP.Address))
             {
@@ -248,7 +263,8 @@ namespace DallaRo.Network.Plugin.Lobby
                 reader.Close();
             }
             datagram = null;
-            udpClient.BeginReceive(ReceiveCallBack, udpClient);
+            if (client != udpClient) return; //处理期间已被关闭或替换
+            client.BeginReceive(ReceiveCallBack, client);
         }
 
         void OnDestroy()
