@@ -44,7 +44,7 @@ public class LevelItem : MonoBehaviour
         m_Image = GetComponent<Image>();
         m_Toggle = GetComponent<Toggle>();
 
-        m_Toggle.group = StoryMapManager.instance.toggleGroup;
+        m_Toggle.group = StoryMapManager.instance != null ? StoryMapManager.instance.toggleGroup : LevelManager.instance.toggleGroup;
 
         m_LockImageHighlighted.enabled = false;
         m_HighlightedImage.gameObject.SetActive(false);
@@ -56,9 +56,17 @@ public class LevelItem : MonoBehaviour
     {
         if (isOn)
         {
-            StoryMapManager.instance.currentLevelItem = this;
+            if (StoryMapManager.instance != null)
+            {
+                StoryMapManager.instance.currentLevelItem = this;
             
-            StoryMapManager.instance.SetSelectLevelButtonInteractable(!model.isLocked);
+                StoryMapManager.instance.SetSelectLevelButtonInteractable(!model.isLocked);
+            }
+            else
+            {
+                LevelManager.instance.currentLevelItem = this;
+                LevelManager.instance.SetSelectLevelButtonInteractable(!model.isLocked);
+            }
         }
 
         if (model.isLocked)
