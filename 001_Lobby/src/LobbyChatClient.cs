@@ -268,7 +268,15 @@ public class LobbyChatClient : MonoBehaviour
         {
             if (m_TcpSession != null)
             {
-                m_TcpSession.Connect(new IPEndPoint(IPAddress.Parse(serverIP), serverPort));
+                try
+                {
+                    m_TcpSession.Connect(new IPEndPoint(IPAddress.Parse(serverIP), serverPort));
+                }
+                catch (Exception e)
+                {
+                    //上一次连接尚未结束（仍在连接中）
+                    Debug.Log(e.Message);
+                }
                 //连接是异步的：等一个间隔再看是否连上
                 Thread.Sleep(reconnectInterval * 1000);
                 if (m_TcpSession.IsConnected)
