@@ -221,6 +221,7 @@ public class LobbyChatClient : MonoBehaviour
         }
 
         m_SessionClosed = true;
+        m_RecvBuffer.Clear(); //断开时未收完的一行作废
 
         //断开重连
         if (autoReconnect && !m_StopReconnect)
